@@ -1,0 +1,8 @@
+using Util;
+
+namespace Limbo {
+   public interface IFadableObject : IFreeable {
+      float getAlpha();
+      void setAlpha(float alpha);
+   }
+}

@@ -1,0 +1,4 @@
+namespace Limbo {
+   public interface IUpdatedFadableObject : IUpdatedObject, IFadableObject {
+   }
+}

@@ -1,0 +1,5 @@
+namespace Limbo {
+   public interface IUpdatedObject {
+      void update(float elapsedTime);
+   }
+}
