@@ -8,13 +8,24 @@ using UnityEngine;
 namespace GameUtil {
    /// <summary>Graphics and scene objects that show collision shapes (ranges, areas, buttons).</summary>
    public static class DrawUtil {
-      /// <summary>The shape drawn where it lies: a circle for a circle, its bounds for any other shape.</summary>
+      /// <summary>The shape drawn where it lies: circle, polygon, each shape of an assembly, or the bounds of any other.</summary>
       public static Graphic toGraphic(CollisionShape shape, Color lineColor, float lineWidth, Color fillColor) {
-         AABBox bounds = shape.getBounds();
          if(shape is CollisionCircle) {
-            return new VectorArt(bounds.center_, bounds.width_ * 0.5f, lineColor, lineWidth, fillColor);
+            return new VectorArt(shape.getPosition(), shape.getRadius(), lineColor, lineWidth, fillColor);
          }
-         return new VectorArt(bounds, lineColor, lineWidth, fillColor);
+         if(shape is CollisionPoly poly) {
+            return new VectorArt(new List<Vector2>(poly.getPoints()), lineColor, lineWidth, fillColor);
+         }
+         if(shape is CollisionShapeAssembly assembly) {
+            Graphic result = new Graphic();
+            foreach(CollisionShape part in assembly.getShapes()) {
+               Graphic partGfx = toGraphic(part, lineColor, lineWidth, fillColor);
+               result.addGraphic(partGfx);
+               partGfx.free();
+            }
+            return result;
+         }
+         return new VectorArt(shape.getBounds(), lineColor, lineWidth, fillColor);
       }
 
       /// <summary>A scene object at the shape's position showing it (not yet added to the scene).</summary>
@@ -37,7 +48,7 @@ namespace GameUtil {
          return result;
       }
 
-      public static GraphicSceneObject toSceneObject<M>(CollidableObject<M> obj, SceneType sceneType, Color lineColor, float lineWidth, ZGroup zGroup, float zIndex, Color fillColor) {
+      public static GraphicSceneObject toSceneObject<M>(CollidableObject<M> obj, SceneType sceneType, Color lineColor, float lineWidth, ZGroup zGroup, float zIndex, Color fillColor) where M : CollidableObject<M> {
          return toSceneObject(obj.getShape(), sceneType, lineColor, lineWidth, zGroup, zIndex, fillColor);
       }
 
