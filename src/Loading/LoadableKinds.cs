@@ -41,24 +41,17 @@ namespace Loading {
       }
    }
 
-   /// <summary>A value of an enum-like class (CustomEnum), as its name: read through M's static Parse, written through its GetName.</summary>
+   /// <summary>A value of an enum-like class (CustomEnum, ZGroup ...), as the name of M's static field that holds it, e.g. "ENEMY".</summary>
    public class LoadableCustomEnum<M> : LoadableValue<M> {
-      private const BindingFlags STATIC = BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy;
-
       public LoadableCustomEnum(string name, M value, Action<object, M> callback) : base(name, value, callback) {}
 
       public static Loadable FromJson(JsonNode data, bool loadForEditor) {
-         M value = (M)typeof(M).GetMethod("Parse", STATIC).Invoke(null, BindingFlags.DoNotWrapExceptions, null, new object[] { (string)data["P"] }, null);
+         M value = (M)typeof(M).GetField((string)data["P"], BindingFlags.Public | BindingFlags.Static).GetValue(null);
          return new LoadableCustomEnum<M>((string)data["N"], value, null);
       }
 
       protected override JsonNode toJsonValue() {
-         return (string)typeof(M).GetMethod("GetName", STATIC).Invoke(null, BindingFlags.DoNotWrapExceptions, null, new object[] { value_ }, null);
-      }
-
-      /// <summary>Whether M is enum-like, i.e. read by name.</summary>
-      internal static bool IsEnumLike() {
-         return typeof(M).GetMethod("Parse", STATIC, new[] { typeof(string) }) != null;
+         return Array.Find(typeof(M).GetFields(BindingFlags.Public | BindingFlags.Static), f => Equals(f.GetValue(null), value_)).Name;
       }
    }
 

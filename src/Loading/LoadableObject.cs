@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
+using Util;
 
 namespace Loading {
    /// <summary>
@@ -113,9 +114,11 @@ namespace Loading {
          return new LoadableList<M, L>(name, defaultVal, callback, null);
       }
 
-      /// <summary>A list of M: of names when M is enum-like, else of LoadableObject values.</summary>
+      /// <summary>A list of M: of names when M is a CustomEnum, else of LoadableObject values.</summary>
       public static Loadable CreateInstance<M>(string name, List<M> defaultVal, Action<object, List<M>> callback) {
-         Type kind = LoadableCustomEnum<M>.IsEnumLike() ? typeof(LoadableCustomEnum<M>) : typeof(LoadableObject<M>);
+         Type enumBase = typeof(M).BaseType;
+         bool enumLike = enumBase != null && enumBase.IsGenericType && enumBase.GetGenericTypeDefinition() == typeof(CustomEnum<>);
+         Type kind = enumLike ? typeof(LoadableCustomEnum<M>) : typeof(LoadableObject<M>);
          Type list = typeof(LoadableList<,>).MakeGenericType(typeof(M), kind);
          return (Loadable)Activator.CreateInstance(list, name, defaultVal, callback, null);
       }
