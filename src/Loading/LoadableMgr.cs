@@ -7,9 +7,9 @@ using UnityEngine;
 
 namespace Loading {
    /// <summary>
-   /// Marks a loadable class: its static GetLoadables() names its data, kept in
-   /// Resources/Data/&lt;ClassName&gt;.json; its static GetLoadBehavior(), when it has one, says when
-   /// it loads (without one: up front).
+   /// Marks a loadable class: the static GetLoadables() it declares names its data, kept in
+   /// Resources/Data/&lt;ClassName&gt;.json (a subclass without its own is no loadable class); its
+   /// static GetLoadBehavior(), when it has one, says when it loads (without one: up front).
    /// </summary>
    public interface LoadableDataObject {
    }
@@ -26,6 +26,7 @@ namespace Loading {
       public static readonly LoadableMgr Instance = new LoadableMgr();
 
       private const string DATA_PATH = "Data/";
+      private const BindingFlags DECLARED_STATIC = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly;
       private readonly List<Type> background_ = new List<Type>();
 
       private LoadableMgr() {
@@ -43,10 +44,10 @@ namespace Loading {
                continue;
             }
             foreach(Type t in a.GetTypes()) {
-               if(t.IsInterface || !typeof(LoadableDataObject).IsAssignableFrom(t)) {
+               if(!typeof(LoadableDataObject).IsAssignableFrom(t) || t.GetMethod("GetLoadables", DECLARED_STATIC) == null) {
                   continue;
                }
-               MethodInfo behavior = t.GetMethod("GetLoadBehavior", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
+               MethodInfo behavior = t.GetMethod("GetLoadBehavior", DECLARED_STATIC);
                if(behavior != null && (LoadBehavior)behavior.Invoke(null, null) == LoadBehavior.LOAD_IN_BACKGROUND) {
                   background_.Add(t);
                } else {
