@@ -15,7 +15,7 @@ namespace Nav {
    /// </summary>
    public class NavGrid {
       /// <summary>The total weight that makes a cell an obstacle.</summary>
-      public static readonly float OBSTACLE_WEIGHT = 1000f;
+      internal static readonly float OBSTACLE_WEIGHT = 1000f;
       /// <summary>Added for each obstacle a way goes through, so ways cross as few as they can; a cost this high means walled.</summary>
       private const double WALL = 1e7;
       private static readonly float DIAGONAL = Mathf.Sqrt(2f);
