@@ -84,7 +84,8 @@ namespace Game.Tests {
          Assert.Equal(2, grid.getNumberOfGoalLayers());
          NavGridPath path = grid.createPath(SPAWN, 0, true, 0.5f);
          List<NavPathPoint> points = path.getPathPoints();
-         Assert.Contains(points, p => p.getPosition() == new Vector2(0f, -20f));
+         int atDecoy = points.FindIndex(p => p.getPosition() == new Vector2(0f, -20f));
+         Assert.InRange(atDecoy, 1, points.FindIndex(p => p.getPosition() == BASE) - 1);
          decoy.free();
          Assert.DoesNotContain(path.getPathPoints(), p => p.getPosition() == new Vector2(0f, -20f));
       }
