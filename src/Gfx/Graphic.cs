@@ -4,8 +4,8 @@ using UnityEngine;
 
 namespace Gfx {
    /// <summary>
-   /// Something that can be drawn: a named piece of art (a placeholder with a size and no pixels), or a
-   /// group of graphics (each a copy of the one given). It is moved, scaled, turned, tinted and faded
+   /// Something that can be drawn: a single thing (art, text, shape, particles) or a group of
+   /// graphics (each a copy of the one given). It is moved, scaled, turned, tinted and faded
    /// as a whole. Its GameObject (inactive until a scene object shows it) holds its parts' GameObjects.
    /// A graphic with an animation time loops over it until finished.
    /// </summary>
@@ -40,15 +40,6 @@ namespace Gfx {
          foreach(Graphic part in parts) {
             addGraphic(part);
          }
-      }
-
-      /// <summary>A named piece of art width x height, centred on its position; it loops over animTime seconds (0: still).</summary>
-      public Graphic(string name, float width, float height, float animTime) : this(new GameObject(name, typeof(MeshRenderer))) {
-         contentBounds_ = new AABBox(width, height, true);
-         animTime_ = animTime;
-         Material material = new Material(VectorArt.WHITE_MATERIAL.shader);
-         material.mainTexture = new Texture2D(Mathf.CeilToInt(width), Mathf.CeilToInt(height), TextureFormat.ARGB32, false) { name = name };
-         gameObj_.GetComponent<MeshRenderer>().sharedMaterial = material;
       }
 
       /// <summary>A single drawn thing (not a group), drawn by gameObj.</summary>
