@@ -7,6 +7,10 @@ namespace Game {
    /// first state, Update runs one frame of the Engine.
    /// </summary>
    public class GameStart : MonoBehaviour {
+      private void Awake() {
+         TransitionMgr.Instance.init();
+      }
+
       private void Update() {
          Engine.Instance.update(Time.deltaTime);
       }

@@ -2,11 +2,13 @@
 // Awake and Start as Unity does, then runs frames of 1/60 s, feeding the mouse and keys from commands
 // typed on standard input, one a line (README.md lists them).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
 using Game;
+using Scene;
 using UnityEngine;
 
 public class Player {
@@ -118,13 +120,33 @@ public class Player {
       frames(1);
    }
 
-   /// <summary>The live, active GameObjects by name, one a line.</summary>
+   /// <summary>
+   /// What is drawn, back to front: each text with the screen point where a click lands on it (its
+   /// middle), each named piece of art (a texture) with its position, then the count of the other
+   /// drawn objects by name.
+   /// </summary>
    private static string screen() {
       StringBuilder sb = new StringBuilder();
-      foreach(GameObject go in GameObject.Live) {
-         if(go.activeInHierarchy) {
-            sb.Append(go.name).Append('\n');
+      SortedDictionary<string, int> others = new SortedDictionary<string, int>();
+      List<GameObject> drawn = GameObject.Live.FindAll(go => go.activeInHierarchy && (go.GetComponent<TextMesh>() != null || go.GetComponent<Renderer>() != null) && (go.GetComponent<Renderer>()?.sharedMaterial?.color.a ?? 1f) > 0f);
+      drawn.Sort((a, b) => b.transform.position.z.CompareTo(a.transform.position.z));
+      foreach(GameObject go in drawn) {
+         Vector2 pos = SceneMgr.Instance.getScreenPosition(go);
+         string at = " at " + pos.x.ToString("0", CultureInfo.InvariantCulture) + " " + pos.y.ToString("0", CultureInfo.InvariantCulture);
+         TextMesh text = go.GetComponent<TextMesh>();
+         Material material = go.GetComponent<Renderer>()?.sharedMaterial;
+         if(text != null) {
+            if(text.color.a > 0f) {
+               sb.Append("text \"").Append(text.text.Replace("\n", "\\n")).Append('"').Append(at).Append('\n');
+            }
+         } else if(material != null && material.mainTexture != null) {
+            sb.Append("graphic ").Append(material.mainTexture.name).Append(at).Append('\n');
+         } else {
+            others[go.name] = others.GetValueOrDefault(go.name) + 1;
          }
+      }
+      foreach(KeyValuePair<string, int> kind in others) {
+         sb.Append(kind.Value).Append(' ').Append(kind.Key).Append('\n');
       }
       return sb.ToString();
    }
