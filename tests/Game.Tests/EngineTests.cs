@@ -4,6 +4,7 @@ using Glitch;
 using Xunit;
 
 namespace Game.Tests {
+   [Collection("Scene")]
    public class EngineTests {
       /// <summary>Logs each call the Engine makes on it as "name.call".</summary>
       private class LogState : EngineState {
@@ -56,7 +57,11 @@ namespace Game.Tests {
          Engine.Instance.setState(state);
          Assert.Equal("", player.run("frames 60"));
          Assert.Equal(1f, state.elapsed, 3);
-         Assert.Contains("GameStart\n", player.run("screen"));
+         // The start set up the transition cover: faded out, it covers the screen.
+         TransitionMgr.Instance.setFadedOut();
+         Scene.SceneMgr.Instance.updateGraphics(0f);
+         Assert.Contains("VectorArt\n", player.run("screen"));
+         TransitionMgr.Instance.setFadedIn();
          Assert.StartsWith("error:", player.run("frames sixty"));
          player.run("quit");
          Assert.True(player.done);

@@ -6,6 +6,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
+   [Collection("Scene")]
    public class SceneGfxTests {
       private static void Frames(int count) {
          for(int i = 0; i < count; ++i) {
