@@ -1,4 +1,5 @@
 using UnityEngine;
+using Util;
 using Loading;
 using Gfx;
 

@@ -2,6 +2,7 @@ using Gfx;
 using Math;
 using Scene;
 using UnityEngine;
+using Util;
 
 namespace Game
 {
