@@ -15,8 +15,8 @@ using TweenData = GameUtil.TweenData;
 using Tween = GameUtil.Tween;
 using Item = GameUtil.Item;
 
-using Base = WindowUtil.Base;
-using StatType = PlayerStats.Type;
+using Base = Game.Base;
+using StatType = Game.StatType;
 
 namespace Game
 {
