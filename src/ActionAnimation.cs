@@ -12,7 +12,7 @@ namespace Game
     /// Brief ghost of a creature that grows to 4x scale and fades from half alpha to zero over one
     /// second while following its owner.
     /// </summary>
-    public class ActionAnimation : IUpdatedObjectConditional, IFreeable
+    public class ActionAnimation : IUpdatedObjectConditional, Util.IFreeable
     {
         //Constants
         private static readonly Range ALPHA_PROGRESSION = new Range(

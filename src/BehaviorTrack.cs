@@ -92,7 +92,7 @@ namespace Game
             if (orient_)
             {
                 // Angle in degrees, measured from +x toward +y.
-                float angle = UMath.Atan2(dist_.y, dist_.x) * Mathf.RAD_TO_DEG;
+                float angle = UMath.Atan2(dist_.y, dist_.x) * UMath.Rad2Deg;
                 sceneObj_.setOrientation(angle);
                 proj_.setOrientation(angle);
             }
@@ -136,7 +136,7 @@ namespace Game
                 {
                     dist_ = proj_.target_.getTargetPos();
                     dist_ -= pos_;
-                    float angle = UMath.Atan2(dist_.y, dist_.x) * Mathf.RAD_TO_DEG;
+                    float angle = UMath.Atan2(dist_.y, dist_.x) * UMath.Rad2Deg;
                     sceneObj_.setOrientation(angle);
                 }
                 sceneObj_.moveTo(pos_);

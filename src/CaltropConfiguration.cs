@@ -92,7 +92,7 @@ namespace Game {
          if (overlay_ == null) {
             VectorArt gfx = new VectorArt(-Game.HALF_GRID_CELL_SIZE, Game.HALF_GRID_CELL_SIZE, -Game.HALF_GRID_CELL_SIZE, Game.HALF_GRID_CELL_SIZE,
                                           Constants.TOWER_RIM_COLOR, Constants.RANGE_RIM_WIDTH, Constants.TOWER_INNER_COLOR);
-            overlay_ = new GraphicSceneObject(gfx, SceneType.COMBAT, Vector2Util.ZERO, ZGroup.RANGE_OVERLAYS);
+            overlay_ = new GraphicSceneObject(gfx, SceneType.COMBAT, Math.Vector2Util.ZERO, ZGroup.RANGE_OVERLAYS);
             gfx.free();
          }
 

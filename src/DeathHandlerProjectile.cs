@@ -100,7 +100,7 @@ namespace Game
                 {
                     // Random angle in [0, 2π) and a distance between the ranges, then scaled.
                     // Example: min 10, max 50, scale 2 lands 20 to 100 units from the death point.
-                    float orient = Util.RandomMgr.Instance.gen_.randFloatUpto(Mathf.PI_MUL_2);
+                    float orient = Util.RandomMgr.Instance.gen_.randFloatUpto(Math.MathUtil.TWO_PI);
                     float range = Util.RandomMgr.Instance.gen_.randFloatBetween(minRange_, maxRange_) * scale_;
                     // Reset on each pass so the offsets do not add up across projectiles.
                     pos = proj_.getPosition();
