@@ -100,7 +100,7 @@ namespace Game
       mapObject.shape_.setScale( 0.999999f );
 
 	  // add a 'virtual' tower
-	  TowerShape towerShape = new TowerShapeDecoy( pos, 0, Loading.Base.SHIELD_GREEN, ZGroup.TOWERS );
+	  TowerShape towerShape = new TowerShapeDecoy( pos, 0, Base.SHIELD_GREEN, ZGroup.TOWERS );
 	  mapObject.updatables_.Add( towerShape );
     }
 
