@@ -28,7 +28,7 @@ namespace Game {
       AABBox screenDims = Game.GetInfoDisplayBounds();
       AABBox contentDims = descGfx.getBounds();
       WindowUtil.GetWindowBounds(parentDims, contentDims.width_, contentDims.height_,
-                                 screenDims, WindowPositions.TOP, out sceneWndPos, out sceneWndDims);
+                                 screenDims, WindowPositions.TOP, ref sceneWndPos, ref sceneWndDims);
 
       Graphic bgGfx = WindowUtil.CreateAnchoredWindowBgArt(sceneWndPos, sceneWndDims);
       // The description sits below a title row: border, border, text height, border from the

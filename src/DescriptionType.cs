@@ -68,7 +68,7 @@ namespace Game {
          if (name != null && EditorUtilWrapper.IN_GAME_MODE) {
             AABBox dims = default(AABBox);
             // The text is made only to measure it and is freed at once.
-            Text labelGfx = UiMgr.CreateLabelText(name, -1, out dims);
+            Text labelGfx = UiMgr.CreateLabelText(name, -1, ref dims);
             labelGfx.free();
             width_ = dims.width_;
             labelColor_ = DEFAULT_LABEL_COLOR;
@@ -81,7 +81,7 @@ namespace Game {
       private DescriptionType(string name, UnityEngine.Color labelColor) : base(name) {
          if (name != null && EditorUtilWrapper.IN_GAME_MODE) {
             AABBox dims = default(AABBox);
-            Text labelGfx = UiMgr.CreateLabelText(name, -1, out dims);
+            Text labelGfx = UiMgr.CreateLabelText(name, -1, ref dims);
             labelGfx.free();
             width_ = dims.width_;
             labelColor_ = labelColor;

@@ -788,7 +788,7 @@ namespace Game {
 						bool firstTrophyAcquired = trophy1_.getAcquired();
 
 						if (!firstTrophyAcquired) {
-							trophy1_.setAcquired(true);
+							trophy1_.setAcquired(true, false);
 							Sound.SoundMgr.Instance.playSound(GameMgr.GetStar1Snd(), 100);
 						}
 
@@ -825,7 +825,7 @@ namespace Game {
 						bool secondTrophyAcquired = trophy2_.getAcquired();
 
 						if (!secondTrophyAcquired) {
-							trophy2_.setAcquired(true);
+							trophy2_.setAcquired(true, false);
 							Sound.SoundMgr.Instance.playSound(GameMgr.GetStar2Snd(), 100);
 						}
 
@@ -859,7 +859,7 @@ namespace Game {
 						bool thirdTrophyAcquired = trophy3_.getAcquired();
 
 						if (!thirdTrophyAcquired) {
-							trophy3_.setAcquired(true);
+							trophy3_.setAcquired(true, false);
 							Sound.SoundMgr.Instance.playSound(GameMgr.GetStar3Snd(), 100);
 						}
 
@@ -895,7 +895,7 @@ namespace Game {
 
 						if (!fourthTrophyAcquired) {
 							Sound.SoundMgr.Instance.playSound(GameMgr.GetStar4Snd(), 100);
-							trophy4_.setAcquired(true);
+							trophy4_.setAcquired(true, false);
 							Vector2 pos = trophy4_.getPosition();
 							// The "No Hits!" text is placed 3 units above the trophy's centre.
 							pos.y -= 3;

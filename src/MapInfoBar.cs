@@ -375,21 +375,21 @@ namespace Game
           if ( trophyCount == 0 )
           {
             trophyScore = mapData.getFirstTrophyScore();
-            displayTrophy_ = Trophy.CreateTrophy1( Vector2Util.ZERO, true, limboMgrRef_, SceneType.WORLD_MAP_HUD );
+            displayTrophy_ = Trophy.CreateTrophy1( Vector2Util.ZERO, true, limboMgrRef_, SceneType.WORLD_MAP_HUD, ZGroup.DEFAULT );
           }
           else if ( trophyCount == 1 )
           {
             trophyScore = mapData.getSecondTrophyScore();
-            displayTrophy_ = Trophy.CreateTrophy2( Vector2Util.ZERO, true, limboMgrRef_, SceneType.WORLD_MAP_HUD );
+            displayTrophy_ = Trophy.CreateTrophy2( Vector2Util.ZERO, true, limboMgrRef_, SceneType.WORLD_MAP_HUD, ZGroup.DEFAULT );
           }
           else if ( trophyCount == 2 )
           {
             trophyScore = mapData.getThirdTrophyScore();
-            displayTrophy_ = Trophy.CreateTrophy3( Vector2Util.ZERO, true, limboMgrRef_, SceneType.WORLD_MAP_HUD );
+            displayTrophy_ = Trophy.CreateTrophy3( Vector2Util.ZERO, true, limboMgrRef_, SceneType.WORLD_MAP_HUD, ZGroup.DEFAULT );
           }
           else if ( !hasShield )
           {
-            displayTrophy_ = Trophy.CreateShieldTrophy( Vector2Util.ZERO, true, limboMgrRef_, SceneType.WORLD_MAP_HUD );
+            displayTrophy_ = Trophy.CreateShieldTrophy( Vector2Util.ZERO, true, limboMgrRef_, SceneType.WORLD_MAP_HUD, ZGroup.DEFAULT );
           }
 
           float trophyWidth = displayTrophy_.width_;

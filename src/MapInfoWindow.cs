@@ -32,9 +32,9 @@ namespace Game {
         private bool close_;
         
         public MapInfoWindow(AABBox anchorBounds, AABBox displayBounds) {
-            Vector2 bgWindowPos;
+            Vector2 bgWindowPos = new Vector2();
             AABBox bgBounds = new AABBox();
-            WindowUtil.GetWindowBounds(anchorBounds, 0f, 0f, displayBounds, WindowPositions.VERTICAL, out bgWindowPos, out bgBounds);
+            WindowUtil.GetWindowBounds(anchorBounds, 0f, 0f, displayBounds, WindowPositions.VERTICAL, ref bgWindowPos, ref bgBounds);
 
             // The shared shape is moved before use because every window uses this one static
             // instance.
@@ -56,9 +56,9 @@ namespace Game {
         }
         
         public MapInfoWindow(AABBox anchorBounds, AABBox displayBounds, Action onPlay) {
-            Vector2 bgWindowPos;
+            Vector2 bgWindowPos = new Vector2();
             AABBox bgBounds = new AABBox();
-            WindowUtil.GetWindowBounds(anchorBounds, 0f, 0f, displayBounds, WindowPositions.VERTICAL, out bgWindowPos, out bgBounds);
+            WindowUtil.GetWindowBounds(anchorBounds, 0f, 0f, displayBounds, WindowPositions.VERTICAL, ref bgWindowPos, ref bgBounds);
 
             BUTTON_SHAPE.moveTo(anchorBounds.center_);
             Graphic startGfx = UiButton.CreateStartBtnGfx();

@@ -149,7 +149,7 @@ namespace Game
 
         /// <summary>
         /// Raises ATK_SPD for Team.ALLY by a 1.5 multiplier while keeping the default additive
-        /// part; kbtimeout is 1/1.5, about 0.667, the inverse of the multiplier, mirroring
+        /// part; weightMul is 1/1.5, about 0.667, the inverse of the multiplier, mirroring
         /// SLOW_AREA.
         /// </summary>
         public static readonly MapObjectType FAST_AREA = new MapObjectType("FastArea",
@@ -159,12 +159,12 @@ namespace Game
                                                                            new MapObjectConfigurationArea(
                                                                                ColorUtil.RED,
                                                                                "Spd Up",
-                                                                               bposrad: 0f,
-                                                                               kbtimeout: 1f / 1.5f,
-                                                                               kbamt: 1f,
-                                                                               psycledelay: 1f / 20f,
-                                                                               shouldgfxosci: false,
-                                                                               statalterer: new StatAlterer(CollisionPoint.ZERO,
+                                                                               weight: 0f,
+                                                                               weightMul: 1f / 1.5f,
+                                                                               pathAdjustmentMul: 1f,
+                                                                               fillAlpha: 1f / 20f,
+                                                                               ragdoll: false,
+                                                                               statAlterer: new StatAlterer(CollisionPoint.ZERO,
                                                                                                             (uint)Team.ALLY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.ATK_SPD, new StatModifier(StatModifier.DEFAULT_MOD, 1.5f))),
@@ -173,7 +173,7 @@ namespace Game
                                                                            );
 
         /// <summary>
-        /// Inverse of FAST_AREA: ATK_SPD multiplier 1/1.5, about 0.667, with kbtimeout 1.5. Both
+        /// Inverse of FAST_AREA: ATK_SPD multiplier 1/1.5, about 0.667, with weightMul 1.5. Both
         /// are aimed at Team.ALLY, so the description text naming glitches is not matched by the
         /// team mask here.
         /// </summary>
@@ -184,12 +184,12 @@ namespace Game
                                                                            new MapObjectConfigurationArea(
                                                                                ColorUtil.CYAN,
                                                                                "Spd Down",
-                                                                               bposrad: 0f,
-                                                                               kbtimeout: 1.5f,
-                                                                               kbamt: 1f,
-                                                                               psycledelay: 1f / 20f,
-                                                                               shouldgfxosci: false,
-                                                                               statalterer: new StatAlterer(CollisionPoint.ZERO,
+                                                                               weight: 0f,
+                                                                               weightMul: 1.5f,
+                                                                               pathAdjustmentMul: 1f,
+                                                                               fillAlpha: 1f / 20f,
+                                                                               ragdoll: false,
+                                                                               statAlterer: new StatAlterer(CollisionPoint.ZERO,
                                                                                                             (uint)Team.ALLY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.ATK_SPD, new StatModifier(StatModifier.DEFAULT_MOD, 1f / 1.5f))),
@@ -198,7 +198,7 @@ namespace Game
                                                                            );
 
         /// <summary>
-        /// Adds 1 to DEF for Team.ENEMY with the default multiplier; kbamt 0.8 pairs with
+        /// Adds 1 to DEF for Team.ENEMY with the default multiplier; pathAdjustmentMul 0.8 pairs with
         /// WEAK_AREA's 1.25, which is 1/0.8.
         /// </summary>
         public static readonly MapObjectType DEF_AREA = new MapObjectType("DefArea",
@@ -208,12 +208,12 @@ namespace Game
                                                                            new MapObjectConfigurationArea(
                                                                                ColorUtil.YELLOW,
                                                                                "Def Up",
-                                                                               bposrad: 0f,
-                                                                               kbtimeout: 1f,
-                                                                               kbamt: 0.8f,
-                                                                               psycledelay: 1f / 20f,
-                                                                               shouldgfxosci: false,
-                                                                               statalterer: new StatAlterer(CollisionPoint.ZERO,
+                                                                               weight: 0f,
+                                                                               weightMul: 1f,
+                                                                               pathAdjustmentMul: 0.8f,
+                                                                               fillAlpha: 1f / 20f,
+                                                                               ragdoll: false,
+                                                                               statAlterer: new StatAlterer(CollisionPoint.ZERO,
                                                                                                             (uint)Team.ENEMY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.DEF, new StatModifier(1f, StatModifier.DEFAULT_MUL))),
@@ -222,7 +222,7 @@ namespace Game
                                                                            );
 
         /// <summary>
-        /// Subtracts 1 from DEF for Team.ENEMY, the mirror of DEF_AREA, with kbamt 1.25.
+        /// Subtracts 1 from DEF for Team.ENEMY, the mirror of DEF_AREA, with pathAdjustmentMul 1.25.
         /// </summary>
         public static readonly MapObjectType WEAK_AREA = new MapObjectType("WeakArea",
                                                                            false,
@@ -231,12 +231,12 @@ namespace Game
                                                                            new MapObjectConfigurationArea(
                                                                                ColorUtil.GREEN,
                                                                                "Def Down",
-                                                                               bposrad: 0f,
-                                                                               kbtimeout: 1f,
-                                                                               kbamt: 1.25f,
-                                                                               psycledelay: 1f / 20f,
-                                                                               shouldgfxosci: false,
-                                                                               statalterer: new StatAlterer(CollisionPoint.ZERO,
+                                                                               weight: 0f,
+                                                                               weightMul: 1f,
+                                                                               pathAdjustmentMul: 1.25f,
+                                                                               fillAlpha: 1f / 20f,
+                                                                               ragdoll: false,
+                                                                               statAlterer: new StatAlterer(CollisionPoint.ZERO,
                                                                                                             (uint)Team.ENEMY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.DEF, new StatModifier(-1f, StatModifier.DEFAULT_MUL))),
@@ -255,12 +255,12 @@ namespace Game
                                                                            new MapObjectConfigurationArea(
                                                                                ColorUtil.WHITE,
                                                                                "Dmg Up",
-                                                                               bposrad: 0f,
-                                                                               kbtimeout: 1f,
-                                                                               kbamt: 1f,
-                                                                               psycledelay: 1f / 20f,
-                                                                               shouldgfxosci: false,
-                                                                               statalterer: new StatAlterer(CollisionPoint.ZERO,
+                                                                               weight: 0f,
+                                                                               weightMul: 1f,
+                                                                               pathAdjustmentMul: 1f,
+                                                                               fillAlpha: 1f / 20f,
+                                                                               ragdoll: false,
+                                                                               statAlterer: new StatAlterer(CollisionPoint.ZERO,
                                                                                                             (uint)Team.ALLY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.DMG, new StatModifier(0f, 1.5f))),
@@ -270,7 +270,7 @@ namespace Game
 
         /// <summary>
         /// Applies two alterations to Team.ENEMY: +1 RES, and HP_REGEN with both parts zero.
-        /// psycledelay is 1/2 here, 0.5, where every other area uses 1/20, 0.05.
+        /// fillAlpha is 1/2 here, 0.5, where every other area uses 1/20, 0.05.
         /// </summary>
         public static readonly MapObjectType NULL_AREA = new MapObjectType("NullArea",
                                                                            false,
@@ -279,12 +279,12 @@ namespace Game
                                                                            new MapObjectConfigurationArea(
                                                                                ColorUtil.BLACK,
                                                                                "Null",
-                                                                               bposrad: 0f,
-                                                                               kbtimeout: 1f,
-                                                                               kbamt: 0.8f,
-                                                                               psycledelay: 1f / 2f,
-                                                                               shouldgfxosci: false,
-                                                                               statalterer: new StatAlterer(CollisionPoint.ZERO,
+                                                                               weight: 0f,
+                                                                               weightMul: 1f,
+                                                                               pathAdjustmentMul: 0.8f,
+                                                                               fillAlpha: 1f / 2f,
+                                                                               ragdoll: false,
+                                                                               statAlterer: new StatAlterer(CollisionPoint.ZERO,
                                                                                                             (uint)Team.ENEMY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.RES, new StatModifier(1f, StatModifier.DEFAULT_MUL)),
@@ -303,12 +303,12 @@ namespace Game
                                                                            new MapObjectConfigurationArea(
                                                                                ColorUtil.MAGENTA,
                                                                                "Rng Up",
-                                                                               bposrad: 0f,
-                                                                               kbtimeout: 1f,
-                                                                               kbamt: 1f,
-                                                                               psycledelay: 1f / 20f,
-                                                                               shouldgfxosci: false,
-                                                                               statalterer: new StatAlterer(CollisionPoint.ZERO,
+                                                                               weight: 0f,
+                                                                               weightMul: 1f,
+                                                                               pathAdjustmentMul: 1f,
+                                                                               fillAlpha: 1f / 20f,
+                                                                               ragdoll: false,
+                                                                               statAlterer: new StatAlterer(CollisionPoint.ZERO,
                                                                                                             (uint)Team.ALLY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.RNG, new StatModifier(0f, 1.67f))),

@@ -171,7 +171,7 @@ namespace Game {
             //Reserve spacer for unlock buttons
             windowHeight += unlockBtn.height_;
 
-            WindowUtil.GetWindowBounds(anchorBounds, windowWidth, windowHeight, bounds, WindowPositions.VERTICAL, out windowTopLeft, out windowBounds);
+            WindowUtil.GetWindowBounds(anchorBounds, windowWidth, windowHeight, bounds, WindowPositions.VERTICAL, ref windowTopLeft, ref windowBounds);
             VectorArt windowArt = WindowUtil.CreateAnchoredWindowBgArt(windowTopLeft, windowBounds);
 
             //Position the descriptions within the window
@@ -236,7 +236,7 @@ namespace Game {
 
             AABBox windowBounds = new AABBox();
             Vector2 windowTopLeft = new Vector2();
-            WindowUtil.GetWindowBounds(anchorBounds, windowWidth, windowHeight, bounds, WindowPositions.VERTICAL, out windowTopLeft, out windowBounds);
+            WindowUtil.GetWindowBounds(anchorBounds, windowWidth, windowHeight, bounds, WindowPositions.VERTICAL, ref windowTopLeft, ref windowBounds);
 
 
             VectorArt windowArt = WindowUtil.CreateAnchoredWindowBgArt(windowTopLeft, windowBounds);
@@ -296,7 +296,7 @@ namespace Game {
 
             AABBox windowBounds = new AABBox();
             Vector2 windowTopLeft = new Vector2();
-            WindowUtil.GetWindowBounds(anchorBounds, windowWidth, windowHeight, bounds, WindowPositions.TOP, out windowTopLeft, out windowBounds);
+            WindowUtil.GetWindowBounds(anchorBounds, windowWidth, windowHeight, bounds, WindowPositions.TOP, ref windowTopLeft, ref windowBounds);
 
 
             VectorArt windowArt = WindowUtil.CreateAnchoredWindowBgArt(windowTopLeft, windowBounds);
@@ -344,14 +344,14 @@ namespace Game {
         /// </summary>
         public static TowerInfoWindow CreateTowerInfoWindow(Tower tower, TowerMgr towerMgr, UiMgr uiMgr, AABBox bounds, WindowPositions wndPositions) {
             WindowPositions outPosition = WindowPositions.BOTTOM;
-            return CreateTowerInfoWindow(tower, towerMgr, uiMgr, bounds, wndPositions, out outPosition);
+            return CreateTowerInfoWindow(tower, towerMgr, uiMgr, bounds, wndPositions, ref outPosition);
         }
 
         /// <summary>
         /// Tower windows stay at WINDOW_ALPHA both when hovered and when not, so only the fade-in
         /// is visible.
         /// </summary>
-        public static TowerInfoWindow CreateTowerInfoWindow(Tower tower, TowerMgr towerMgr, UiMgr uiMgr, AABBox bounds, WindowPositions wndPositions, out WindowPositions outPosition) {
+        public static TowerInfoWindow CreateTowerInfoWindow(Tower tower, TowerMgr towerMgr, UiMgr uiMgr, AABBox bounds, WindowPositions wndPositions, ref WindowPositions outPosition) {
             TowerInfoWindow w = new TowerInfoWindow();
             w.type_ = tower.type_;
             w.tower_ = tower;
@@ -452,9 +452,9 @@ namespace Game {
             }
 
             if (buttonWidth > windowWidth) {
-                WindowUtil.GetWindowBounds(anchorBounds, buttonWidth, windowHeight, bounds, wndPositions, out windowTopLeft, out windowBounds, out outPosition);
+                WindowUtil.GetWindowBounds(anchorBounds, buttonWidth, windowHeight, bounds, wndPositions, ref windowTopLeft, ref windowBounds, ref outPosition);
             } else {
-                WindowUtil.GetWindowBounds(anchorBounds, windowWidth, windowHeight, bounds, wndPositions, out windowTopLeft, out windowBounds, out outPosition);
+                WindowUtil.GetWindowBounds(anchorBounds, windowWidth, windowHeight, bounds, wndPositions, ref windowTopLeft, ref windowBounds, ref outPosition);
             }
             
 
@@ -554,7 +554,7 @@ namespace Game {
         /// </summary>
         private static void OnSell(TowerMgr towerMgr, Tower tower) {
             string str = "";
-            if (tower.canSell(out str)) {
+            if (tower.canSell(ref str)) {
                 towerMgr.sellTower(tower);
             } else {
                 UiMgr uiMgr = GameMgr.Instance.getUiMgr();

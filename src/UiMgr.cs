@@ -374,14 +374,14 @@ namespace Game
             return descTxt;
         }
 
-        public static Graphic CreateDescriptionGfx(List<Description> descriptions, float labelWidth, float descWidth, ref AABBox outBounds)
+        public static Graphic CreateDescriptionGfx(List<Description> descriptions, float labelWidth, float descWidth, out AABBox outBounds)
         {
-            return CreateDescriptionGfx(descriptions, labelWidth, descWidth, ref outBounds, TextAlignment.Right);
+            return CreateDescriptionGfx(descriptions, labelWidth, descWidth, out outBounds, TextAlignment.Right);
         }
 
-        public static Graphic CreateDescriptionGfx(List<Description> descriptions, float labelWidth, float descWidth, ref AABBox outBounds, TextAlignment valueAlign)
+        public static Graphic CreateDescriptionGfx(List<Description> descriptions, float labelWidth, float descWidth, out AABBox outBounds, TextAlignment valueAlign)
         {
-            return CreateDescriptionGfx(descriptions, labelWidth, descWidth, ref outBounds, valueAlign, TextAlignment.Center);
+            return CreateDescriptionGfx(descriptions, labelWidth, descWidth, out outBounds, valueAlign, TextAlignment.Center);
         }
         
         /// <summary>
@@ -389,7 +389,7 @@ namespace Game
         /// one type sit together. The list is cleared again before returning, which makes this
         /// method non-reentrant.
         /// </summary>
-        public static Graphic CreateDescriptionGfx(List<Description> descriptions, float labelWidth, float descWidth, ref AABBox outBounds, TextAlignment valueAlign, TextAlignment descriptionAlign)
+        public static Graphic CreateDescriptionGfx(List<Description> descriptions, float labelWidth, float descWidth, out AABBox outBounds, TextAlignment valueAlign, TextAlignment descriptionAlign)
         {
             ListUtil.Append(Descriptions, descriptions);
             Descriptions.Sort(Description.DescriptionCompare);

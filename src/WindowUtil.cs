@@ -28,6 +28,7 @@ namespace Game
 
         public static readonly int TITLE_FONT_SIZE = 24;
         public static readonly int SUBTITLE_FONT_SIZE = 12;
+        public static readonly float TEXT_HEIGHT = TITLE_FONT_SIZE;
         public static readonly float SPACER = 10;
         public static readonly Color BG_COLOR = ColorUtil.LerpColor(Button.BG_COLOR, Button.HOVER_COLOR, 0.65f);
         public static readonly Color BORDER_COLOR = ColorUtil.CreateColor(Button.BORDER_COLOR, 0.5f);
