@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Loading;
 using Sound;
 using Limbo;
-using StatTypes;
 using Scene;
 using Util;
 using Gfx;

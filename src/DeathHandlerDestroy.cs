@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Loading;
 using Limbo;
-using StatTypes;
 using Gfx;
 using Collision;
 using UVector2 = UnityEngine.Vector2;

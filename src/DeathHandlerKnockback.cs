@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GameUtil;
 using Loading;
 using Limbo;
-using StatTypes;
 using Gfx;
 using Collision;
 using UVector2 = UnityEngine.Vector2;

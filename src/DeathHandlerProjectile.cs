@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Loading;
 using Limbo;
-using StatTypes;
 using Gfx;
 using UMath = UnityEngine.Mathf;
 using UVector2 = UnityEngine.Vector2;

@@ -4,7 +4,6 @@ using Util;
 using Scene;
 using Loading;
 using Collision;
-using StatTypes;
 using Gfx;
 using Limbo;
 

@@ -1,7 +1,6 @@
 using System.Xml.XPath;
 using UnityEngine;
 using Glitch;
-using Glitch.Marshalling;
 using Scene;
 using Loading;
 using Gfx;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Gfx;
 using Glitch;
-using Glitch.Marshalling;
 using Scene;
 using Util;
 using Math;

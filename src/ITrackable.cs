@@ -1,6 +1,5 @@
 using UnityEngine;
 using Glitch;
-using Glitch.Marshalling;
 using Collision;
 using Limbo;
 using Math;

@@ -1,7 +1,6 @@
 using System.Xml.XPath;
 using UnityEngine;
 using Glitch;
-using Glitch.Marshalling;
 using Collision;
 using Scene;
 using Loading;

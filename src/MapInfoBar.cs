@@ -4,7 +4,6 @@ using Glitch;
 using Gfx;
 using Input;
 using Limbo;
-using Log;
 using Math;
 using Scene;
 using UnityEngine;

@@ -4,7 +4,6 @@ using Gfx;
 using Glitch;
 using Input;
 using Limbo;
-using Log;
 using Math;
 using Scene;
 using Sound;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Util;
-using Util.Geometry;
 using Math;
 
 using Gfx;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Util;
-using Util.Geom;
 using Math;
 using Gfx;
 using Nav;

@@ -4,8 +4,6 @@ using Loading;
 using UnityEngine;
 using Util;
 using Gfx;
-using MapTriggerEvent;
-using Logging;
 using Math;
 
 /// <summary>

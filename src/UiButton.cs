@@ -9,9 +9,7 @@ using Input;
 using Gfx;
 using Collision;
 using Scene;
-using Platform;
 using Nav;
-using Object;
 using Glitch;
 using Sound;
 
