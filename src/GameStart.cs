@@ -1,5 +1,6 @@
 using Glitch;
 using UnityEngine;
+using Util;
 
 namespace Game {
    /// <summary>
@@ -8,6 +9,7 @@ namespace Game {
    /// </summary>
    public class GameStart : MonoBehaviour {
       private void Awake() {
+         EditorUtilWrapper.IN_GAME_MODE = true;
          TransitionMgr.Instance.init();
       }
 
