@@ -113,7 +113,7 @@ namespace Game {
                     string str = d.getDescription();
                     // Bounds is a shared static used only to read the name's width. The text
                     // itself is thrown away.
-                    Text txt = UiMgr.CreateNameText(str, d.getColor(), out Bounds);
+                    Text txt = UiMgr.CreateNameText(str, d.getColor(), ref Bounds);
                     txt.free();
                     // If several NAME entries exist, the last one's width wins.
                     minNameWidth = Bounds.width_;
