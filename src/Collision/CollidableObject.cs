@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Loading;
 using UnityEngine;
 
 namespace Collision {
@@ -18,6 +20,13 @@ namespace Collision {
       /// <summary>Copies o's shape, not its broadphase membership.</summary>
       protected CollidableObject(T o) {
          shape_ = o.shape_.Clone();
+      }
+
+      /// <summary>The shape, for the subclasses that load from data.</summary>
+      protected static List<Loadable> GetLoadableParams() {
+         List<Loadable> ps = new List<Loadable>();
+         ps.Add(LoadableObject.CreateInstance<CollisionShape>("Shape", LoadableUtil.SetVarByNameCallback<CollidableObject<T>, CollisionShape>("shape_")));
+         return ps;
       }
 
       public CollisionShape getShape() {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Loading;
 using UnityEngine;
 
 namespace Collision {
@@ -7,6 +9,16 @@ namespace Collision {
 
       public CollisionCircle(Vector2 pos, float radius) : base(1) {
          reset(pos, radius);
+      }
+
+      /// <summary>For loading: at the origin, with the radius the data gives.</summary>
+      private CollisionCircle() : base(1) {
+      }
+
+      private static List<Loadable> GetLoadableParams() {
+         List<Loadable> ps = new List<Loadable>();
+         ps.Add(LoadableFloat.CreateInstance("Radius", 0f, LoadableUtil.SetVarByNameCallback<CollisionCircle, float>("radius_")));
+         return ps;
       }
 
       public void reset(Vector2 pos, float radius) {

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Loading;
 using Math;
 using UnityEngine;
 
@@ -10,6 +12,14 @@ namespace Collision {
 
       public CollisionPoint(Vector2 pos) : base(0) {
          pos_ = pos;
+      }
+
+      /// <summary>For loading: at the origin.</summary>
+      private CollisionPoint() : base(0) {
+      }
+
+      private static List<Loadable> GetLoadableParams() {
+         return new List<Loadable>();
       }
 
       public void reset(Vector2 pos) {

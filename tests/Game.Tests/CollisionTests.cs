@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Collision;
+using Loading;
 using Math;
 using UnityEngine;
 using Xunit;
@@ -59,6 +60,20 @@ namespace Game.Tests {
       private class Obj : CollidableObject<Obj> {
          public Obj(CollisionShape shape) : base(shape) {
          }
+
+         public static List<Loadable> Params() {
+            return GetLoadableParams();
+         }
+      }
+
+      [Fact]
+      public void ACollidableLoadsItsShapeFromData() {
+         Obj obj = new Obj(CollisionPoint.ZERO);
+         string data = "{\"N\": \"Shape\", \"P\": {\"C\": \"CollisionCircle\", \"P\": [{\"N\": \"Radius\", \"P\": 6}]}}";
+         Obj.Params()[0].load(obj, LoadableObject<CollisionShape>.FromJson(System.Text.Json.Nodes.JsonNode.Parse(data), false));
+         obj.moveTo(new Vector2(10f, 0f));
+         Assert.True(obj.collidesWithShape(new CollisionPoint(new Vector2(16f, 0f))));
+         Assert.False(obj.collidesWithShape(new CollisionPoint(new Vector2(17f, 0f))));
       }
 
       [Fact]
