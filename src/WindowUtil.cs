@@ -285,8 +285,8 @@ namespace Game
         /// </summary>
         public static VectorArt CreateAnchoredWindowBgArt(Vector2 anchorPos, AABBox wndBounds)
         {
-            // AABBox is a class, so this aliases wndBounds and moveTo recentres the caller's box
-            // at the origin.
+            // AABBox is a struct, so this is a copy: moveTo recentres it at the origin and the
+            // caller's box stays where it is.
             AABBox localBounds = wndBounds;
             Vector2 center = localBounds.center_;
             localBounds.moveTo(Vector2.zero);
