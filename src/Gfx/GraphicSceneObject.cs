@@ -6,7 +6,7 @@ namespace Gfx {
    /// A copy of a graphic placed in a scene: position, scale, turn, colour tint, alpha, and animation
    /// play state. It belongs to the graphic group current when it is made, whose updates animate it.
    /// </summary>
-   public class GraphicSceneObject : SceneObject {
+   public class GraphicSceneObject : SceneObject, Limbo.IFadableObject, Limbo.IFinishableObject {
       private Graphic graphic_;
       private readonly GameObject root_;
       private Vector2 pos_;

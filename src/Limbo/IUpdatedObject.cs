@@ -1,5 +1,5 @@
 namespace Limbo {
-   public interface IUpdatedObject {
+   public interface IUpdatedObject : Util.IFreeable {
       void update(float elapsedTime);
    }
 }
