@@ -29,7 +29,7 @@ namespace GameUtil {
       }
 
       /// <summary>A scene object at the shape's position showing it (not yet added to the scene).</summary>
-      public static GraphicSceneObject toSceneObject(CollisionShape shape, SceneType sceneType, Color lineColor, float lineWidth, ZGroup zGroup, float zIndex, Color fillColor) {
+      public static GraphicSceneObject toSceneObject(this CollisionShape shape, SceneType sceneType, Color lineColor, float lineWidth, ZGroup zGroup, float zIndex, Color fillColor) {
          Vector2 pos = shape.getPosition();
          Graphic gfx = toGraphic(shape, lineColor, lineWidth, fillColor);
          gfx.move(-pos);
