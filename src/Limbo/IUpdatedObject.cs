@@ -1,0 +1,5 @@
+namespace Limbo {
+   public interface IUpdatedObject : Util.IFreeable {
+      void update(float elapsedTime);
+   }
+}
