@@ -51,19 +51,19 @@ public class Player {
                frames(int.Parse(w[1], CultureInfo.InvariantCulture));
                return "";
             case "move/2":
-               Input.mousePosition = point(w, 1);
+               UnityEngine.Input.mousePosition = point(w, 1);
                return "";
             case "down/0":
-               Input.setMouseButton(0, true);
+               UnityEngine.Input.setMouseButton(0, true);
                return "";
             case "up/0":
-               Input.setMouseButton(0, false);
+               UnityEngine.Input.setMouseButton(0, false);
                return "";
             case "click/2":
-               Input.mousePosition = point(w, 1);
-               Input.setMouseButton(0, true);
+               UnityEngine.Input.mousePosition = point(w, 1);
+               UnityEngine.Input.setMouseButton(0, true);
                frames(1);
-               Input.setMouseButton(0, false);
+               UnityEngine.Input.setMouseButton(0, false);
                frames(1);
                return "";
             case "drag/4":
@@ -74,9 +74,9 @@ public class Player {
                   return "error: unknown key '" + w[1] + "'\n";
                }
                KeyCode key = Enum.Parse<KeyCode>(w[1]);
-               Input.setKey(key, true);
+               UnityEngine.Input.setKey(key, true);
                frames(1);
-               Input.setKey(key, false);
+               UnityEngine.Input.setKey(key, false);
                frames(1);
                return "";
             case "screen/0":
@@ -102,21 +102,21 @@ public class Player {
       for(int i = 0; i < n && !done; i++) {
          Time.deltaTime = FRAME_TIME;
          send("Update");
-         Input.endFrame();
+         UnityEngine.Input.endFrame();
       }
    }
 
    /// <summary>Presses at from, moves to to in steps of at most DRAG_STEP pixels, a frame each, and releases there.</summary>
    private void drag(Vector2 from, Vector2 to) {
-      Input.mousePosition = from;
-      Input.setMouseButton(0, true);
+      UnityEngine.Input.mousePosition = from;
+      UnityEngine.Input.setMouseButton(0, true);
       frames(1);
       int steps = Mathf.Max(1, Mathf.CeilToInt((to - from).magnitude / DRAG_STEP));
       for(int i = 1; i <= steps; i++) {
-         Input.mousePosition = Vector3.Lerp(from, to, (float)i / steps);
+         UnityEngine.Input.mousePosition = Vector3.Lerp(from, to, (float)i / steps);
          frames(1);
       }
-      Input.setMouseButton(0, false);
+      UnityEngine.Input.setMouseButton(0, false);
       frames(1);
    }
 
