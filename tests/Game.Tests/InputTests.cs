@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-   [Collection("Engine")]
+   [Collection("Scene")]
    public class InputTests {
       /// <summary>One frame with the mouse at (x, y) (y-up screen pixels) and the left button as given.</summary>
       private static void frame(float x, float y, bool down) {
@@ -16,9 +16,11 @@ namespace Game.Tests {
          UnityEngine.Input.endFrame();
       }
 
+      /// <summary>A click on the point of the menu viewport (y-down), given to Unity's input y-up.</summary>
       private static void click(float x, float y) {
-         frame(x, y, true);
-         frame(x, y, false);
+         Vector2 screen = SceneMgr.Instance.fromViewportSpace(new Vector2(x, y), ViewportType.MENU);
+         frame(screen.x, Screen.height - screen.y, true);
+         frame(screen.x, Screen.height - screen.y, false);
       }
 
       private static void press(KeyCode key) {
@@ -32,7 +34,6 @@ namespace Game.Tests {
       public void ClickReachesTheTopmostObjectUnderTheMouseAndPassThroughOnes() {
          uint menu = InputGroup.MAIN_MENU.flag_;
          int onButton = 0, below = 0, background = 0;
-         // The button spans x 100..140, y 50..70 of the menu viewport (y-down), i.e. screen y 250..270.
          InteractiveObject button = new InteractiveObject(new CollisionPoly(100f, 140f, 50f, 70f), SceneType.MENU, ZGroup.OVERLAY, 0, menu, false, () => ++onButton);
          InteractiveObject under = new InteractiveObject(new CollisionPoly(0f, 480f, 0f, 320f), SceneType.MENU, ZGroup.DEFAULT, 5, menu, false, () => ++below);
          InteractiveObject catcher = new InteractiveObject(CollisionPoly.UNLIMITED, SceneType.MENU, ZGroup.OVERLAY, int.MaxValue, menu, true, () => ++background);
@@ -41,8 +42,8 @@ namespace Game.Tests {
          InputMgr.Instance.addInteractiveObject(catcher);
          InputMgr.Instance.setInputActionListenerGroup(InputGroup.MAIN_MENU);
 
-         click(120f, 260f);
-         click(160f, 260f);
+         click(120f, 60f);
+         click(160f, 60f);
          Assert.Equal(1, onButton);
          Assert.Equal(1, below);
          Assert.Equal(2, background);

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-   [Collection("Engine")]
+   [Collection("Scene")]
    public class RagdollTests {
       /// <summary>Ten particles at pos, thrown at speed, in a 400x300 combat area at level HIGH.</summary>
       private static RagdollParticleObject burst(Vector2 pos, float speed) {
