@@ -15,7 +15,7 @@ namespace Game {
 		  IStat,
 		  ITargetable,
     	  ITrackable,
-          Util.IKillable<Game.ITargetable>{
+          Util.IKillable<ITargetable>{
         private bool isDead_ = false;
 		/// <summary>
 		/// A node on its own points to itself in both directions. The constructors set this up, so

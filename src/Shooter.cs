@@ -7,7 +7,7 @@ namespace Game {
     /// <summary>
     /// Base for shooters: holds a position and notifies death listeners when freed.
     /// </summary>
-    public abstract class Shooter : ITargetable, ITrackable, Util.IKillable<Game.ITargetable>, Util.IFreeable
+    public abstract class Shooter : ITargetable, ITrackable, Util.IKillable<ITargetable>, Util.IFreeable
 	{
 		protected Vector2 pos_ = new Vector2();
         private List<Action<ITargetable, bool>> deathListeners_ = new List<Action<ITargetable, bool>>();

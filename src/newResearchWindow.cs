@@ -153,7 +153,7 @@ namespace Game {
             Sound.SoundMgr.Instance.setSfxVolume(PlayerStats.Instance.getSoundLevel().getSoundMultiplier());
 
             //Title text
-            Text text = new Text("TECH", FontMgr.RECKENER, WindowUtil.TITLE_FONT_SIZE, Game.Base.SHIELD_GREEN, UnityEngine.TextAlignment.Center);
+            Text text = new Text("TECH", FontMgr.RECKENER, WindowUtil.TITLE_FONT_SIZE, global::Game.Base.SHIELD_GREEN, UnityEngine.TextAlignment.Center);
             float textHeight = text.height_;
             Vec2 pos = new Vec2(hudDims.center_.x, hudDims.t_ + WindowUtil.BORDER + textHeight * .5f);
             this.title_ = new GraphicSceneObject(text, SceneType.WINDOWS, pos, ZGroup.OVERLAY);
@@ -168,7 +168,7 @@ namespace Game {
             InputMgr.Instance.addInputActionListener(InputAction.BACK, InputState.PRESSED, InputGroup.RESEARCH.flag_, onBackPressed);
 
             //Equip text
-            Gfx.Text statsText = new Text("TEST", FontMgr.RECKENER, NewResearchWindow.LOCKED_FONT_SIZE, Game.Base.SHIELD_GREEN, UnityEngine.TextAlignment.Center);
+            Gfx.Text statsText = new Text("TEST", FontMgr.RECKENER, NewResearchWindow.LOCKED_FONT_SIZE, global::Game.Base.SHIELD_GREEN, UnityEngine.TextAlignment.Center);
             pos.x = hudDims.center_.x;
             // The height is read while the text still holds a placeholder. The message starts
             // empty and is filled in only by selectTower.
@@ -263,7 +263,7 @@ namespace Game {
         /// at firstY + 30. The x fractions must match those in createResearchButtons.
         /// </summary>
         private void setTowerGroupNames(AABBox hudDims, float firstY) {
-            Text text = new Text(TOWER_GROUP_NAMES[0], Gfx.FontMgr.RECKENER, NAME_FONT_SIZE, Game.Base.SHIELD_GREEN, UnityEngine.TextAlignment.Center);
+            Text text = new Text(TOWER_GROUP_NAMES[0], Gfx.FontMgr.RECKENER, NAME_FONT_SIZE, global::Game.Base.SHIELD_GREEN, UnityEngine.TextAlignment.Center);
             GraphicSceneObject layoutObj = new GraphicSceneObject(text, SceneType.WINDOWS, new Vec2(hudDims.l_ + hudDims.width_ * 1.75f / 12f, firstY + 35f), ZGroup.OVERLAY);
             SceneMgr.Instance.addSceneObject(layoutObj);
             imgs_.Add(layoutObj);
@@ -402,7 +402,7 @@ namespace Game {
         private void setNextTypeToUnlockMsg(Vec2 position, TowerType nextTypeToUnlock) {
             if (nextTypeToUnlock != null) {
                 String trophyMsg = getUnlockMsgForType(nextTypeToUnlock, false).ToUpper();
-                Gfx.Text text = new Text(trophyMsg, Gfx.FontMgr.RECKENER, 10, Game.Base.SHIELD_GREEN, UnityEngine.TextAlignment.Center, 85f);
+                Gfx.Text text = new Text(trophyMsg, Gfx.FontMgr.RECKENER, 10, global::Game.Base.SHIELD_GREEN, UnityEngine.TextAlignment.Center, 85f);
                 this.nextTrophyMsg_ = new TextSceneObject(text, SceneType.WINDOWS, position);
                 text.free();
                 SceneMgr.Instance.addSceneObject(this.nextTrophyMsg_);
