@@ -28,6 +28,7 @@ namespace Game
 
         public static readonly int TITLE_FONT_SIZE = 24;
         public static readonly int SUBTITLE_FONT_SIZE = 12;
+        public static readonly float TEXT_HEIGHT = TITLE_FONT_SIZE;
         public static readonly float SPACER = 10;
         public static readonly Color BG_COLOR = ColorUtil.LerpColor(Button.BG_COLOR, Button.HOVER_COLOR, 0.65f);
         public static readonly Color BORDER_COLOR = ColorUtil.CreateColor(Button.BORDER_COLOR, 0.5f);
@@ -284,8 +285,8 @@ namespace Game
         /// </summary>
         public static VectorArt CreateAnchoredWindowBgArt(Vector2 anchorPos, AABBox wndBounds)
         {
-            // AABBox is a class, so this aliases wndBounds and moveTo recentres the caller's box
-            // at the origin.
+            // AABBox is a struct, so this is a copy: moveTo recentres it at the origin and the
+            // caller's box stays where it is.
             AABBox localBounds = wndBounds;
             Vector2 center = localBounds.center_;
             localBounds.moveTo(Vector2.zero);
