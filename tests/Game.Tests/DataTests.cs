@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using Loading;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests {
+   /// <summary>The game's data (Assets/Resources) loads through the game's own loaders without an error.</summary>
+   [Collection("GameData")]
+   public class DataTests {
+      private const BindingFlags DECLARED_STATIC = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly;
+
+      /// <summary>The loadables that type's static method gives (its own or its nearest base's), by name.</summary>
+      private static Dictionary<string, Loadable> Loadables(Type type, string method) {
+         for(Type t = type; t != null; t = t.BaseType) {
+            MethodInfo m = t.GetMethod(method, DECLARED_STATIC, Type.EmptyTypes);
+            if(m != null) {
+               Dictionary<string, Loadable> byName = new Dictionary<string, Loadable>();
+               foreach(Loadable l in (List<Loadable>)m.Invoke(null, null)) {
+                  byName[l.getName()] = l;
+               }
+               return byName;
+            }
+         }
+         throw new MissingMethodException(type.Name, method);
+      }
+
+      private static bool IsKind(Type t, Type generic) {
+         return t.IsGenericType && t.GetGenericTypeDefinition() == generic;
+      }
+
+      /// <summary>Each node names a loadable, down through the objects and the lists of objects (the loader skips a node that names none).</summary>
+      private static void CheckNodes(string where, JsonArray nodes, Dictionary<string, Loadable> loadables) {
+         foreach(JsonNode node in nodes) {
+            string name = (string)node["N"];
+            Assert.True(loadables.TryGetValue(name, out Loadable loadable), where + " has no loadable " + name);
+            Type kind = loadable.GetType();
+            if(IsKind(kind, typeof(LoadableObject<>))) {
+               CheckObject(where + "." + name, node["P"], kind.GetGenericArguments()[0]);
+            } else if(IsKind(kind, typeof(LoadableList<,>)) && IsKind(kind.GetGenericArguments()[1], typeof(LoadableObject<>))) {
+               foreach(JsonNode e in node["P"].AsArray()) {
+                  CheckObject(where + "." + name, e, kind.GetGenericArguments()[0]);
+               }
+            }
+         }
+      }
+
+      private static void CheckObject(string where, JsonNode p, Type declared) {
+         if(p != null) {
+            Type cls = Array.Find(declared.Assembly.GetTypes(), t => t.Name == (string)p["C"] && declared.IsAssignableFrom(t));
+            CheckNodes(where + "(" + cls.Name + ")", p["P"]?.AsArray() ?? new JsonArray(), Loadables(cls, "GetLoadableParams"));
+         }
+      }
+
+      [Fact]
+      public void EveryLoadableClassLoadsItsDataAndEveryNodeNamesALoadable() {
+         // The up-front classes load in LoadableMgr.init; the background ones are loaded here by the
+         // same loader, leaving its queue to LoadingTests.
+         GameData.Load();
+         MethodInfo load = typeof(LoadableMgr).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+         foreach(Type t in typeof(LoadableDataObject).Assembly.GetTypes()) {
+            if(!typeof(LoadableDataObject).IsAssignableFrom(t) || t.GetMethod("GetLoadables", DECLARED_STATIC) == null) {
+               continue;
+            }
+            MethodInfo behavior = t.GetMethod("GetLoadBehavior", DECLARED_STATIC);
+            if(behavior != null && (LoadBehavior)behavior.Invoke(null, null) == LoadBehavior.LOAD_IN_BACKGROUND) {
+               load.Invoke(null, BindingFlags.DoNotWrapExceptions, null, new object[] { t }, null);
+            }
+            string file = Path.Combine(Application.dataPath, "Resources", "Data", t.Name + ".json");
+            Assert.True(File.Exists(file), t.Name + " has no data");
+            CheckNodes(t.Name, JsonNode.Parse(File.ReadAllText(file)).AsArray(), Loadables(t, "GetLoadables"));
+         }
+      }
+   }
+}
