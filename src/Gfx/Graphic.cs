@@ -32,7 +32,7 @@ namespace Gfx {
 
       public Graphic(Graphic a, Graphic b) : this(new Graphic[] { a, b }) {}
 
-      public Graphic(Graphic a, Graphic b, Text c) : this(new Graphic[] { a, b, c }) {}
+      public Graphic(Graphic a, Graphic b, Graphic c) : this(new Graphic[] { a, b, c }) {}
 
       public Graphic(List<Graphic> parts) : this(parts.ToArray()) {}
 

@@ -56,6 +56,10 @@ namespace Gfx {
 
       public new int height_ { get { return Mathf.CeilToInt(base.height_); } }
 
+      public string getText() {
+         return text_;
+      }
+
       /// <summary>Lays the text out again: lines broken at '\n' and, word by word, at the width.</summary>
       public void setText(string text) {
          text_ = text;

@@ -14,17 +14,17 @@ namespace Gfx {
 
       public TextSceneObject(Text text, SceneType sceneType, ZGroup zGroup, int zIndex) : base(text, sceneType, zGroup, zIndex) {}
 
-      public Text getText() {
-         return (Text)getGraphic();
+      public string getText() {
+         return ((Text)getGraphic()).getText();
       }
 
       public void setText(string text) {
-         getText().setText(text);
+         ((Text)getGraphic()).setText(text);
       }
 
       /// <summary>The middle of the drawn text, in the scene.</summary>
       public Vector2 getTextCenterPos() {
-         return getPosition() + getText().getTextCenterPos();
+         return getPosition() + ((Text)getGraphic()).getTextCenterPos();
       }
    }
 }

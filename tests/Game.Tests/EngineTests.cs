@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Glitch;
 using Xunit;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Game.Tests {
    [Collection("Scene")]
    public class EngineTests {
