@@ -1,4 +1,5 @@
 using Glitch;
+using Loading;
 using UnityEngine;
 using Util;
 
@@ -10,7 +11,14 @@ namespace Game {
    public class GameStart : MonoBehaviour {
       private void Awake() {
          EditorUtilWrapper.IN_GAME_MODE = true;
+         LoadableMgr.Instance.init();
+         UiButton.Initialize();
          TransitionMgr.Instance.init();
+      }
+
+      private void Start() {
+         LoadingState.Instance.setNextState(MenuState.Instance, false);
+         Engine.Instance.setState(LoadingState.Instance);
       }
 
       private void Update() {

@@ -28,6 +28,7 @@ namespace Loading {
       private const string DATA_PATH = "Data/";
       private const BindingFlags DECLARED_STATIC = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly;
       private readonly List<Type> background_ = new List<Type>();
+      private bool initialized_;
 
       private LoadableMgr() {
       }
@@ -35,9 +36,13 @@ namespace Loading {
       /// <summary>
       /// Finds the loadable classes (in the game and in the assemblies built on it), loads the
       /// up-front ones now and queues the LOAD_IN_BACKGROUND ones for updateLoading. Once a
-      /// process: the classes keep what they load in static state.
+      /// process: the classes keep what they load in static state, so a later call does nothing.
       /// </summary>
       public void init() {
+         if(initialized_) {
+            return;
+         }
+         initialized_ = true;
          Assembly game = typeof(LoadableDataObject).Assembly;
          foreach(Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
             if(a != game && Array.Find(a.GetReferencedAssemblies(), r => r.Name == game.GetName().Name) == null) {
