@@ -646,7 +646,7 @@ namespace Game
 
 		public bool canBuildWorkers()
 		{
-			return true;
+			return mapDataRef_.canBuildWorkers_;
 		}
 
 		public int getStartWorkerCount()
@@ -656,17 +656,17 @@ namespace Game
 
 		public bool canSpawnEnergy()
 		{
-			return true;
+			return mapDataRef_.canSpawnsEnergy_;
 		}
 
 		public bool canUpgrade()
 		{
-			return true;
+			return mapDataRef_.canUpgrade_;
 		}
 		
 		public uint getStartingMinerals()
 		{
-			return 999999888;
+			return mapDataRef_.startMinerals_;
 		}
 		
 		public void buildWorker()

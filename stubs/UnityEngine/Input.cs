@@ -15,7 +15,9 @@ namespace UnityEngine {
       R,
       S,
       U,
-      X
+      X,
+      /// <summary>The right mouse button, as in Unity.</summary>
+      Mouse1
    }
 
    public static class Input {
@@ -27,7 +29,9 @@ namespace UnityEngine {
 
       public static void setMouseButton(int button, bool down) { buttons_[button] = down; }
       public static void setKey(KeyCode key, bool down) {
-         if(down) {
+         if(key == KeyCode.Mouse1) {
+            buttons_[1] = down;
+         } else if(down) {
             keys_.Add(key);
          } else {
             keys_.Remove(key);
