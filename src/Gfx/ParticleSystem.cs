@@ -19,6 +19,9 @@ namespace Gfx {
       }
 
       private readonly ParticleType type_;
+      /// <summary>Its own copies of the type's emitter and graphic: the system may outlive the type's owner.</summary>
+      private readonly ParticleEmitter emitter_;
+      private readonly Graphic graphic_;
       private readonly int total_;
       private int emitted_;
       private float time_;
@@ -26,12 +29,16 @@ namespace Gfx {
 
       public ParticleSystem(ParticleType type) : base(new GameObject("ParticleSystem")) {
          type_ = type;
+         emitter_ = type.emitter_.copy();
+         graphic_ = (Graphic)type.graphic_.Clone();
          total_ = Mathf.FloorToInt(ParticleEmitter.RandBetween(type.count_) + 0.5f);
       }
 
       /// <summary>A copy in the same state, with its own particle GameObjects.</summary>
       public ParticleSystem(ParticleSystem o) : base(o) {
          type_ = o.type_;
+         emitter_ = o.emitter_.copy();
+         graphic_ = (Graphic)o.graphic_.Clone();
          total_ = o.total_;
          emitted_ = o.emitted_;
          time_ = o.time_;
@@ -48,6 +55,12 @@ namespace Gfx {
 
       public override object Clone() {
          return new ParticleSystem(this);
+      }
+
+      public override void free() {
+         emitter_.free();
+         graphic_.free();
+         base.free();
       }
 
       public override bool isFinished() {
@@ -76,9 +89,9 @@ namespace Gfx {
 
       private void emitParticle() {
          Particle p = new Particle();
-         type_.emitter_.emit(orientation_, out p.pos_, out p.dir_);
-         p.speed_ = ParticleEmitter.RandBetween(type_.emitter_.speed_);
-         p.accel_ = ParticleEmitter.RandBetween(type_.emitter_.accel_);
+         emitter_.emit(orientation_, out p.pos_, out p.dir_);
+         p.speed_ = ParticleEmitter.RandBetween(emitter_.speed_);
+         p.accel_ = ParticleEmitter.RandBetween(emitter_.accel_);
          p.life_ = ParticleEmitter.RandBetween(type_.life_);
          p.obj_ = createObject();
          particles_.Add(p);
@@ -86,7 +99,7 @@ namespace Gfx {
       }
 
       private GameObject createObject() {
-         GameObject obj = UnityEngine.Object.Instantiate(type_.graphic_.getGameObject());
+         GameObject obj = UnityEngine.Object.Instantiate(graphic_.getGameObject());
          obj.name = "Particle";
          obj.SetActive(true);
          obj.transform.parent = getGameObject().transform;
