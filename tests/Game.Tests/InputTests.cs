@@ -1,6 +1,7 @@
 using System;
 using Collision;
 using Input;
+using Math;
 using Scene;
 using UnityEngine;
 using Xunit;
@@ -31,14 +32,14 @@ namespace Game.Tests {
       }
 
       [Fact]
-      public void ClickReachesTheTopmostObjectUnderTheMouseAndPassThroughOnes() {
+      public void ClickReachesTheTopmostButtonUnderTheMouseAndPassThroughOnes() {
          uint menu = InputGroup.MAIN_MENU.flag_;
          int onButton = 0, below = 0, background = 0;
-         InteractiveObject button = new InteractiveObject(new CollisionPoly(100f, 140f, 50f, 70f), SceneType.MENU, ZGroup.OVERLAY, 0, menu, false, () => ++onButton);
          InteractiveObject under = new InteractiveObject(new CollisionPoly(0f, 480f, 0f, 320f), SceneType.MENU, ZGroup.DEFAULT, 5, menu, false, () => ++below);
          InteractiveObject catcher = new InteractiveObject(CollisionPoly.UNLIMITED, SceneType.MENU, ZGroup.OVERLAY, int.MaxValue, menu, true, () => ++background);
          InputMgr.Instance.addInteractiveObject(under);
-         InputMgr.Instance.addInteractiveObject(button);
+         // The game's Button (a 40 x 20 box at 100..140, 50..70) adds its own input object.
+         Button button = new Button(new AABBox(100f, 140f, 50f, 70f), new Gfx.Text("PLAY", Gfx.FontMgr.RECKENER, 12, Color.white, TextAlignment.Center), SceneType.MENU, ZGroup.OVERLAY, 0, menu, () => ++onButton);
          InputMgr.Instance.addInteractiveObject(catcher);
          InputMgr.Instance.setInputActionListenerGroup(InputGroup.MAIN_MENU);
 
