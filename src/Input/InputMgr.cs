@@ -96,15 +96,17 @@ namespace Input {
       private void updateObjects() {
          List<InteractiveObject> active = new List<InteractiveObject>(objects_);
          active.Sort(InteractiveObject.CompareTopFirst);
+         bool[] over = new bool[active.Count];
          bool claimed = false;
-         foreach(InteractiveObject obj in active) {
-            // A callback may have removed an object further down the list or changed the group.
-            if(obj.inBroadphase_ && obj.inGroup(group_)) {
-               bool over = !claimed && obj.isUnder(mousePos_);
-               if(over && !obj.isPassThrough()) {
-                  claimed = true;
-               }
-               obj.dispatch(over, leftMouse_);
+         for(int i = 0; i < active.Count; ++i) {
+            over[i] = !claimed && active[i].inGroup(group_) && active[i].isUnder(mousePos_);
+            claimed |= over[i] && !active[i].isPassThrough();
+         }
+         // Bottom first: a window's button acts before the pass-through catcher above it closes the window.
+         for(int i = active.Count - 1; i >= 0; --i) {
+            // A callback may have removed an object or changed the group.
+            if(active[i].inBroadphase_ && active[i].inGroup(group_)) {
+               active[i].dispatch(over[i], leftMouse_);
             }
          }
       }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Sound;
 using Xunit;
 
@@ -20,6 +21,12 @@ namespace Game.Tests {
          Assert.Equal("MenuLoop", Music());
 
          // Survival plays each game song once: no song comes back before the other two have played.
+         // From the history as loaded (games that earlier tests ran played game songs): each song due.
+         Dictionary<string, int> history = (Dictionary<string, int>)typeof(GameMusicPlayer).GetField("indexSinceLastPlayed_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameMusicPlayer.Instance);
+         int next = (int)typeof(GameMusicPlayer).GetField("nextIndex_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameMusicPlayer.Instance);
+         foreach(string name in new List<string>(history.Keys)) {
+            history[name] = next - 5;
+         }
          GameMusicPlayer.Instance.playSurvivalMusic();
          List<string> songs = new List<string>();
          for(int i = 0; i < 5; ++i) {
