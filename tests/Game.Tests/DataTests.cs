@@ -58,9 +58,10 @@ namespace Game.Tests {
       [Fact]
       public void EveryLoadableClassLoadsItsDataAndEveryNodeNamesALoadable() {
          // The up-front classes load in LoadableMgr.init; the background ones are loaded here by the
-         // same loader, leaving its queue to LoadingTests.
+         // same loader, leaving LoadableMgr's queue to the tests of its own.
          GameData.Load();
          MethodInfo load = typeof(LoadableMgr).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+         List<string> files = new List<string>(Directory.GetFiles(Path.Combine(Application.dataPath, "Resources", "Data"), "*.json"));
          foreach(Type t in typeof(LoadableDataObject).Assembly.GetTypes()) {
             if(!typeof(LoadableDataObject).IsAssignableFrom(t) || t.GetMethod("GetLoadables", DECLARED_STATIC) == null) {
                continue;
@@ -72,6 +73,41 @@ namespace Game.Tests {
             string file = Path.Combine(Application.dataPath, "Resources", "Data", t.Name + ".json");
             Assert.True(File.Exists(file), t.Name + " has no data");
             CheckNodes(t.Name, JsonNode.Parse(File.ReadAllText(file)).AsArray(), Loadables(t, "GetLoadables"));
+            files.Remove(file);
+         }
+         Assert.True(files.Count == 0, "no loadable class reads " + string.Join(", ", files));
+
+         // Each tower level has its cost and configuration, each creature type its art and debris.
+         for(int i = 0; i < TowerType.SIZE.val_; ++i) {
+            TowerType type = TowerType.Typecast(i);
+            for(int lvl = 0; lvl < type.getLevelCount(); ++lvl) {
+               Assert.NotNull(type.getCost(lvl));
+               Assert.True(type.getConfig(lvl) != null, TowerType.GetName(type) + " level " + (lvl + 1) + " has no configuration");
+            }
+         }
+         for(int i = 0; i < CreatureType.SIZE.val_; ++i) {
+            Assert.NotNull(CreatureType.Typecast(i).getGraphic());
+            Assert.NotNull(CreatureType.Typecast(i).getRagdollType());
+         }
+
+         // The world map's rules: research and survival open with normal maps 0-5, tower choice with map 7.
+         Assert.Equal(8, WorldMap.GetMapCount(MapType.NORMAL));
+         Assert.Equal(1, WorldMap.GetMapCount(MapType.CHALLENGE));
+         Assert.NotNull(WorldMap.GetTestMapRef());
+      }
+
+      [Fact]
+      public void EveryMapParsesWithABaseASpawnPointWavesAndRisingTrophyScores() {
+         GameData.Load();
+         FieldInfo mapObjects = typeof(MapData).GetField("mapObjDatas_", BindingFlags.NonPublic | BindingFlags.Instance);
+         foreach(string file in Directory.GetFiles(Path.Combine(Application.dataPath, "Resources", "Maps"), "*.txt")) {
+            MapData map = new MapData(Path.GetFileNameWithoutExtension(file));
+            List<List<string>> objects = (List<List<string>>)mapObjects.GetValue(map);
+            Assert.NotEmpty(objects[MapObjectType.BASE.val_]);
+            Assert.NotEmpty(objects[MapObjectType.SPAWNING_POSITION.val_]);
+            Assert.NotEmpty(map.getCreatureTypes());
+            Assert.InRange(map.getFirstTrophyScore(), 1, map.getSecondTrophyScore() - 1);
+            Assert.InRange(map.getSecondTrophyScore(), 1, map.getThirdTrophyScore() - 1);
          }
       }
    }
