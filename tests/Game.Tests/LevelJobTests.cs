@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -70,6 +72,87 @@ namespace Game.Tests {
          Assert.Contains("Cannot install in that sector", screen);
          Assert.Contains("Not enough data credits", screen);
          Assert.Equal(3, towers.getTowersBuilt());
+      }
+   
+
+      [Fact]
+      public void ABuiltTowerShowsItsWindowUpgradesWhenPaidRelocatesAndSellsForItsRefund() {
+         Player player = Play(7, TowerType.BLINK_TOWER);
+         Game game = GameMgr.Instance.getGame();
+         // Relocate costs 14 of the map's 35, its levels 12 and 16.
+         player.run("key E");
+         player.run("click 200 200");
+         player.run("click 200 200");
+         Assert.Contains("text \"Relocate v1.0\"", player.run("screen"));
+         player.run("key U");
+         player.run("key U");
+         Assert.Equal(9u, game.getMinerals());
+         Assert.Contains("text \"Relocate v1.1\"", player.run("screen"));
+         TestGame.ClickText(player, "RELOCATE");
+         player.run("click 300 250");
+         player.run("frames 60");
+         player.run("click 293 253");
+         // Before the waves start every level is refunded in full.
+         string screen = player.run("screen");
+         Assert.DoesNotContain("graphic TowerBlur at 200 200", screen);
+         Assert.Contains("text \"26\"", screen);
+         TestGame.ClickText(player, "SELL");
+         Assert.Equal(35u, game.getMinerals());
+         Assert.Equal(0, GameMgr.Instance.getTowerMgr().getTowersBuilt());
+      }
+
+      /// <summary>Builds the first tower with the clicks given, starts the waves and tells whether in 8 s a creature makes a step from a to b that passes test.</summary>
+      private static bool ACreatureSteps(Player player, Func<Vector2, Vector2, bool> test, params string[] clicks) {
+         player.run("key E");
+         foreach(string click in clicks) {
+            player.run("click " + click);
+         }
+         TestGame.ClickText(player, "START");
+         Dictionary<Creature, Vector2> last = new Dictionary<Creature, Vector2>();
+         for(int i = 0; i < 480; ++i) {
+            player.run("frames 1");
+            foreach(Creature c in GameMgr.Instance.getSpawningMgr().getAllCreatures()) {
+               if(last.ContainsKey(c) && test(last[c], c.getPosition())) {
+                  return true;
+               }
+               last[c] = c.getPosition();
+            }
+         }
+         return false;
+      }
+
+      [Fact]
+      public void CreaturesPassThroughAPortalAndVisitADecoyFirst() {
+         // From the spawn points at x 73 creatures walk toward the base at x 380, and from the top one (y 100) along y 100.
+         Assert.True(ACreatureSteps(Play(7, TowerType.PORTAL_TOWER), (a, b) => a.x < 150f && b.x > 300f, "100 160", "340 160"));
+         Assert.True(ACreatureSteps(Play(7, TowerType.DECOY_TOWER), (a, b) => (b - new Vector2(120f, 60f)).magnitude < 20f, "120 260"));
+      }
+
+      [Fact]
+      public void TheChallengeMapsSettingsForbidUpgrades() {
+         Player player = TestGame.Start();
+         // Five maps won with every trophy open the challenge map.
+         for(int i = 0; i < 5; ++i) {
+            PlayerStats.Instance.getMapStats(i, MapType.NORMAL).setHasWon(true);
+            PlayerStats.Instance.getMapStats(i, MapType.NORMAL).setTrophyCount(3);
+         }
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 60");
+         // The world map is dragged to bring the challenge map in view, which is then selected and started.
+         Match m = Regex.Match(player.run("screen"), "text \"CHALLENGE 1\" at (-?\\d+) (-?\\d+)");
+         player.run("drag 200 200 " + (440 - int.Parse(m.Groups[1].Value)) + " 200");
+         m = Regex.Match(player.run("screen"), "text \"CHALLENGE 1\" at (-?\\d+) (-?\\d+)");
+         player.run("click " + m.Groups[1].Value + " " + (int.Parse(m.Groups[2].Value) - 35));
+         player.run("click " + m.Groups[1].Value + " " + (int.Parse(m.Groups[2].Value) - 36));
+         player.run("frames 120");
+         Assert.Equal(MapType.CHALLENGE, GameMgr.Instance.getGameMap().getMapType());
+         // Lag has three levels, but no upgrade is offered.
+         player.run("key R");
+         player.run("click 200 200");
+         player.run("click 200 200");
+         string screen = player.run("screen");
+         Assert.Contains("text \"Lag v1.0\"", screen);
+         Assert.DoesNotContain("UPGRADE", screen);
       }
    }
 }
