@@ -101,15 +101,17 @@ namespace Game.Tests {
          Assert.Equal(0, GameMgr.Instance.getTowerMgr().getTowersBuilt());
       }
 
-      /// <summary>Builds the first tower with the clicks given, starts the waves and tells whether in 8 s a creature makes a step from a to b that passes test.</summary>
+      /// <summary>Builds the first tower with the clicks given, starts the waves and tells whether in 5 s a creature makes a step from a to b that passes test.</summary>
       private static bool ACreatureSteps(Player player, Func<Vector2, Vector2, bool> test, params string[] clicks) {
          player.run("key E");
          foreach(string click in clicks) {
             player.run("click " + click);
          }
          TestGame.ClickText(player, "START");
+         // The map's first creatures change form (flying ones take no path), so a plain one joins them at the middle spawn point.
+         GameMgr.Instance.getSpawningMgr().createDelayedCreature(0f, new Vector2(73.33f, 160f), CreatureType.NORMAL, 100f, 0f, 0);
          Dictionary<Creature, Vector2> last = new Dictionary<Creature, Vector2>();
-         for(int i = 0; i < 480; ++i) {
+         for(int i = 0; i < 300; ++i) {
             player.run("frames 1");
             foreach(Creature c in GameMgr.Instance.getSpawningMgr().getAllCreatures()) {
                if(last.ContainsKey(c) && test(last[c], c.getPosition())) {
