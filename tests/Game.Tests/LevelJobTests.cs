@@ -156,5 +156,37 @@ namespace Game.Tests {
          Assert.Contains("text \"Lag v1.0\"", screen);
          Assert.DoesNotContain("UPGRADE", screen);
       }
+
+      /// <summary>The seconds the wave preview counts down to the next wave.</summary>
+      private static int NextWaveIn(Player player) {
+         return int.Parse(Regex.Match(player.run("screen"), "text \"IN 0:(\\d\\d)\"").Groups[1].Value);
+      }
+
+      [Fact]
+      public void StartBeginsTheWavesOnceATowerStandsAndSkipBringsTheNextOneForABonusOnceIn10Seconds() {
+         Player player = Play(0);
+         Game game = GameMgr.Instance.getGame();
+         GameStats stats = GameMgr.Instance.getGameStats();
+         TestGame.ClickText(player, "START");
+         player.run("frames 150");
+         Assert.Contains("Must install tower programs", player.run("screen"));
+         Assert.Equal(float.MaxValue, game.getStartSpawningTime());
+         player.run("key E");
+         player.run("click 200 250");
+         TestGame.ClickText(player, "START");
+         Assert.NotEqual(float.MaxValue, game.getStartSpawningTime());
+         int next = NextWaveIn(player);
+         player.run("frames 60");
+         Assert.Equal(next - 1, NextWaveIn(player));
+         TestGame.ClickText(player, "SKIP");
+         float bonus = stats.getTimeMultiplier();
+         Assert.True(bonus > 1f);
+         Assert.Contains("% Bonus\"", player.run("screen"));
+         TestGame.ClickText(player, "SKIP");
+         Assert.Equal(bonus, stats.getTimeMultiplier());
+         Defend(player, 600);
+         TestGame.ClickText(player, "SKIP");
+         Assert.True(stats.getTimeMultiplier() > bonus);
+      }
    }
 }
