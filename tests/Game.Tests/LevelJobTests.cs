@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Collision;
 using UnityEngine;
 using Xunit;
 
@@ -187,6 +188,58 @@ namespace Game.Tests {
          Defend(player, 600);
          TestGame.ClickText(player, "SKIP");
          Assert.True(stats.getTimeMultiplier() > bonus);
+      }
+
+      [Fact]
+      public void EveryTowerTypeActsAsItsConfigurationSays() {
+         Player player = Play(7);
+         Dictionary<TowerType, StatEffectType> effects = new Dictionary<TowerType, StatEffectType> {
+            { TowerType.FROST_TOWER, StatEffectType.SLOW }, { TowerType.STORM_TOWER, StatEffectType.SLOW },
+            { TowerType.STUN_TOWER, StatEffectType.STUN }, { TowerType.SHOCK_TOWER, StatEffectType.STUN },
+            { TowerType.WEAKEN_TOWER, StatEffectType.ARMOR_BREAK }, { TowerType.POISON_TOWER, StatEffectType.POISON },
+            { TowerType.PLAGUE_TOWER, StatEffectType.PLAGUE }, { TowerType.ERADIATE_TOWER, StatEffectType.ERADIATE } };
+         for(int i = 0; i < TowerType.SIZE; ++i) {
+            TowerType type = TowerType.Typecast(i);
+            if(type == TowerType.PORTAL_TOWER || type == TowerType.DECOY_TOWER) {
+               continue;
+            }
+            PlayerStats.Instance.unlockTower(type);
+            PlayerStats.Instance.selectTower(type);
+            GameMgr.Instance.restartGame();
+            // Towers beside the middle spawn point's way, spells on it; a plain creature that lasts walks it.
+            bool spell = type.getGroup() == TowerTypeGroup.SPELL;
+            player.run("key " + "ERASDF"[GameMgr.Instance.getGameMap().getTowerTypes().IndexOf(type)]);
+            player.run(spell ? "click 110 160" : "click 110 165");
+            TestGame.ClickText(player, "START");
+            GameMgr.Instance.getSpawningMgr().createDelayedCreature(0f, new Vector2(73.33f, 160f), CreatureType.NORMAL, 1000f, 0f, 0);
+            Creature creature = null;
+            bool hurt = false, affected = false, pushed = false;
+            for(int f = 0; f < 240; ++f) {
+               float x = creature == null ? 0f : creature.getPosition().x;
+               player.run("frames 1");
+               creature = creature ?? GameMgr.Instance.getSpawningMgr().getAllCreatures().FirstOrDefault(c => c.hitObj_.getMaxHp() == 1000f);
+               hurt |= creature != null && (creature.isDead() || creature.hitObj_.getHp() < 1000f);
+               affected |= creature != null && effects.ContainsKey(type) && creature.hitObj_.hasStatEffect(effects[type]);
+               pushed |= creature != null && creature.getPosition().x < x - 1f;
+            }
+            // Boosts speed up the towers around them.
+            float boost = GameMgr.Instance.getStatMgr().getAreaStatSnapshot(new CollisionCircle(new Vector2(110f, 150f), 1f), Team.ALLY).getValue(StatType.ATK_SPD);
+            bool acts = type == TowerType.BOOST_TOWER || type == TowerType.BERSERKER_TOWER ? boost > 1f
+               : effects.ContainsKey(type) ? affected
+               : type == TowerType.KNOCKBACK_TOWER || type == TowerType.TELEPORT_TOWER ? pushed : hurt;
+            Assert.True(acts, type + " hurt " + hurt + " affected " + affected + " pushed " + pushed + " boost " + boost);
+         }
+         // A creature of the wave that changes form just as its shield breaks frees that shield while its burst plays.
+         Creature changer;
+         while((changer = GameMgr.Instance.getSpawningMgr().getAllCreatures().FirstOrDefault(c => c.hitObj_.getMaxHp() != 1000f)) == null) {
+            player.run("frames 1");
+         }
+         changer.shield();
+         player.run("frames 1");
+         changer.hitObj_.applyDmg(changer.hitObj_.getSp());
+         player.run("frames 1");
+         changer.change();
+         player.run("frames 30");
       }
    }
 }
