@@ -241,5 +241,26 @@ namespace Game.Tests {
          changer.change();
          player.run("frames 30");
       }
+
+      [Fact]
+      public void WorkersMineOnceTheWavesStartAndAClickGathersEnergy() {
+         Player player = Play(1);
+         Game game = GameMgr.Instance.getGame();
+         // The map's one worker comes with the waves; until then the minerals stay as spent.
+         player.run("key E");
+         player.run("click 200 250");
+         player.run("frames 300");
+         Assert.DoesNotContain("graphic Worker", player.run("screen"));
+         TestGame.ClickText(player, "START");
+         Defend(player, 600);
+         Assert.Contains("graphic Worker", player.run("screen"));
+         Assert.True(game.getMinerals() > 15u);
+         // A pickup such as dying creatures drop is gathered once clicked.
+         GameMgr.Instance.getGameMap().createEnergy(new Vector2(240f, 220f), 1f);
+         player.run("frames 120");
+         Match m = Regex.Match(player.run("screen"), "graphic Energy at (-?\\d+) (-?\\d+)");
+         player.run("click " + m.Groups[1].Value + " " + m.Groups[2].Value);
+         Assert.Equal(1u, game.getEnergy());
+      }
    }
 }
