@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Collision;
 using UnityEngine;
@@ -261,6 +262,30 @@ namespace Game.Tests {
          Match m = Regex.Match(player.run("screen"), "graphic Energy at (-?\\d+) (-?\\d+)");
          player.run("click " + m.Groups[1].Value + " " + m.Groups[2].Value);
          Assert.Equal(1u, game.getEnergy());
+      }
+
+      [Fact]
+      public void TheFirstMapsTriggersShowTheirMessagesAndArrowAndAddMinerals() {
+         Player player = Play(0);
+         Game game = GameMgr.Instance.getGame();
+         IList<IUIUpdatedObjectConditional> uiObjects = (IList<IUIUpdatedObjectConditional>)typeof(UiMgr).GetField("updatedObjs_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(GameMgr.Instance.getUiMgr());
+         // A tower chosen, the map asks for it; once built, for START, with an arrow on the wave button.
+         player.run("key E");
+         Assert.Contains("text \"CLICK BESIDE THE GLITCHES", player.run("screen"));
+         player.run("click 200 250");
+         player.run("frames 60");
+         string screen = player.run("screen");
+         Assert.DoesNotContain("CLICK BESIDE", screen);
+         Assert.Contains("text \"PRESS START WHEN READY", screen);
+         Assert.Contains(uiObjects, o => o is Arrow);
+         TestGame.ClickText(player, "START");
+         player.run("frames 60");
+         Assert.DoesNotContain("PRESS START", player.run("screen"));
+         Assert.DoesNotContain(uiObjects, o => o is Arrow);
+         // The first wave's 5 creatures come over 10 s; its end adds 10 minerals.
+         uint minerals = game.getMinerals();
+         Defend(player, 600);
+         Assert.True(game.getMinerals() >= minerals + 10u);
       }
    }
 }
