@@ -6,12 +6,6 @@ namespace Game.Tests {
    /// <summary>The end of a level on the first map (20 minerals; 41 minions; trophies at 400, 800 and 1200), driven as a player does.</summary>
    [Collection("GameData")]
    public class LevelFlowTests {
-      private static void ClickArt(Player player, string name) {
-         Match m = Regex.Match(player.run("screen"), "graphic " + name + " at (-?\\d+) (-?\\d+)");
-         Assert.True(m.Success, "no art " + name);
-         player.run("click " + m.Groups[1].Value + " " + m.Groups[2].Value);
-      }
-
       /// <summary>Builds a tower in the bottom left corner, out of the creatures' way, and starts the waves.</summary>
       private static Player StartWaves() {
          Player player = LevelJobTests.Play(0);
@@ -33,7 +27,7 @@ namespace Game.Tests {
          Assert.True(GameMgr.Instance.getGameStats().getShieldsLost() >= Base.NUMBER_OF_SHIELDS);
          player.run("frames 120");
          Assert.Contains("text \"DEFEAT\"", player.run("screen"));
-         ClickArt(player, "RestartIcon");
+         LevelJobTests.ClickArt(player, "RestartIcon");
          Assert.Equal(0, GameMgr.Instance.getTowerMgr().getTowersBuilt());
          Assert.Equal(20u, GameMgr.Instance.getGame().getMinerals());
          Assert.Contains("text \"START\" at 240 305", player.run("screen"));
@@ -61,7 +55,7 @@ namespace Game.Tests {
          // The energy gathered in the level (the pickups left at its end too) and the trophies' is the player's.
          Assert.Equal(game.getEnergy() + 2 * Trophy.TROPHY_ENERGY_VALUE, PlayerStats.Instance.getEnergy());
          // Next leads to the world map, where the next map, open now, is selected.
-         ClickArt(player, "NextIcon");
+         LevelJobTests.ClickArt(player, "NextIcon");
          player.run("frames 120");
          Match next = Regex.Match(player.run("screen"), "text \"SERVER 2\" at (-?\\d+) ");
          Assert.Matches("text \"START\" at " + next.Groups[1].Value + " ", player.run("screen"));

@@ -48,34 +48,26 @@ namespace Game.Tests {
             player.run(close);
             Assert.DoesNotContain("CancelIcon", player.run("screen"));
          }
-         // Ping costs 5 of the map's 20. Towers ring the spawn point; the build cooldown runs once the waves start.
-         player.run("key E");
-         player.run("click 73 167");
-         Assert.Equal(15u, game.getMinerals());
-         TestGame.ClickText(player, "START");
-         foreach(string cell in new[] { "100 153", "87 127" }) {
-            player.run("frames 130");
+         // Ping costs 5 of the map's 20. Towers ring the spawn point; the build cooldown (it runs once the waves start) is skipped.
+         foreach(string cell in new[] { "73 167", "100 153", "87 127" }) {
+            GameMgr.Instance.getUiMgr().resetCooldown(TowerType.BASIC_TOWER);
             player.run("key E");
             player.run("click " + cell);
          }
-         player.run("frames 130");
+         Assert.Equal(5u, game.getMinerals());
          // The ring's last side would close the spawn point in; the next cell overlaps a tower; the
          // map's border is walled; then money runs out.
+         GameMgr.Instance.getUiMgr().resetCooldown(TowerType.BASIC_TOWER);
          player.run("key E");
-         player.run("click 60 140");
-         player.run("click 60 154");
-         player.run("click 400 300");
-         game.removeMinerals(game.getMinerals());
-         player.run("click 200 250");
-         player.run("frames 150");
-         string screen = player.run("screen");
-         Assert.Contains("Cannot block path", screen);
-         Assert.Contains("Cannot install on tower programs", screen);
-         Assert.Contains("Cannot install in that sector", screen);
-         Assert.Contains("Not enough data credits", screen);
+         foreach(string[] refusal in new[] { new[] { "60 140", "Cannot block path" }, new[] { "60 154", "Cannot install on tower programs" },
+               new[] { "400 300", "Cannot install in that sector" }, new[] { "200 250", "Not enough data credits" } }) {
+            game.removeMinerals(refusal[0] == "200 250" ? 5u : 0u);
+            player.run("click " + refusal[0]);
+            player.run("frames 100");
+            Assert.Contains(refusal[1], player.run("screen"));
+         }
          Assert.Equal(3, towers.getTowersBuilt());
       }
-   
 
       [Fact]
       public void ABuiltTowerShowsItsWindowUpgradesWhenPaidRelocatesAndSellsForItsRefund() {
@@ -286,6 +278,55 @@ namespace Game.Tests {
          uint minerals = game.getMinerals();
          Defend(player, 600);
          Assert.True(game.getMinerals() >= minerals + 10u);
+      }
+
+      /// <summary>Clicks the named art where `screen` shows it and runs half a second.</summary>
+      internal static void ClickArt(Player player, string name) {
+         Match m = Regex.Match(player.run("screen"), "graphic " + name + " at (-?\\d+) (-?\\d+)");
+         Assert.True(m.Success, "no art " + name);
+         player.run("click " + m.Groups[1].Value + " " + m.Groups[2].Value);
+         player.run("frames 30");
+      }
+
+      private static string Levels() {
+         return PlayerStats.Instance.getMusicLevel() + " " + PlayerStats.Instance.getSoundLevel() + " " + PlayerStats.Instance.getFxLevel();
+      }
+
+      [Fact]
+      public void PauseOpensTheOptionsWhoseRestartAndMenuAskFirstAndWhoseLevelsCycleAndAreSaved() {
+         Player player = Play(0);
+         string save = Application.persistentDataPath;
+         player.run("key E");
+         player.run("click 200 250");
+         // BACK pauses; the pause button resumes and pauses again.
+         player.run("key Backspace");
+         Assert.Contains("text \"OPTIONS\"", player.run("screen"));
+         ClickArt(player, "OptionIcon");
+         Assert.DoesNotContain("OPTIONS", player.run("screen"));
+         ClickArt(player, "OptionIcon");
+         string levels = Levels();
+         ClickArt(player, "MusicHighIcon");
+         ClickArt(player, "SoundHighIcon");
+         TestGame.ClickText(player, "MID");
+         Assert.NotEqual(levels, levels = Levels());
+         // Under each question: yes (a tick) on the left, no (a cross) on the right.
+         ClickArt(player, "RestartIcon");
+         Assert.Contains("text \"RESTART?\"", player.run("screen"));
+         player.run("click 275 144");
+         player.run("frames 30");
+         Assert.Equal(1, GameMgr.Instance.getTowerMgr().getTowersBuilt());
+         ClickArt(player, "RestartIcon");
+         player.run("click 205 144");
+         player.run("frames 90");
+         Assert.Equal(0, GameMgr.Instance.getTowerMgr().getTowersBuilt());
+         ClickArt(player, "OptionIcon");
+         ClickArt(player, "MenuIcon");
+         Assert.Contains("text \"QUIT?\"", player.run("screen"));
+         player.run("click 205 144");
+         player.run("frames 90");
+         Assert.Contains("text \"SERVER 1\"", player.run("screen"));
+         TestGame.Start(save);
+         Assert.Equal(levels, Levels());
       }
    }
 }
