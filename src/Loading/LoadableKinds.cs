@@ -73,7 +73,7 @@ namespace Loading {
          JsonNode p = data["P"];
          Material material = new Material(Shader.Find("Unlit/Transparent"));
          material.name = (string)p["Name"];
-         material.mainTexture = new Texture2D((int)p["Width"], (int)p["Height"], TextureFormat.ARGB32, false);
+         material.mainTexture = new Texture2D((int)p["Width"], (int)p["Height"], TextureFormat.ARGB32, false) { name = material.name };
          return new LoadableMaterial((string)data["N"], material, null);
       }
 

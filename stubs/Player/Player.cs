@@ -123,7 +123,7 @@ public class Player {
    /// <summary>
    /// What is drawn, back to front: each text with the screen point where a click lands on it (its
    /// middle), each named piece of art (a texture) with its position, then the count of the other
-   /// drawn objects by name.
+   /// drawn objects by name, then each music and sound playing (`sound MUSIC MenuMusic volume 1`).
    /// </summary>
    private static string screen() {
       StringBuilder sb = new StringBuilder();
@@ -139,7 +139,7 @@ public class Player {
             if(text.color.a > 0f) {
                sb.Append("text \"").Append(text.text.Replace("\n", "\\n")).Append('"').Append(at).Append('\n');
             }
-         } else if(material != null && material.mainTexture != null) {
+         } else if(!string.IsNullOrEmpty(material?.mainTexture?.name)) {
             sb.Append("graphic ").Append(material.mainTexture.name).Append(at).Append('\n');
          } else {
             others[go.name] = others.GetValueOrDefault(go.name) + 1;
@@ -147,6 +147,9 @@ public class Player {
       }
       foreach(KeyValuePair<string, int> kind in others) {
          sb.Append(kind.Value).Append(' ').Append(kind.Key).Append('\n');
+      }
+      foreach(Sound.PlayingSound playing in Sound.SoundMgr.Instance.getPlaying()) {
+         sb.Append("sound ").Append(playing).Append('\n');
       }
       return sb.ToString();
    }
