@@ -58,6 +58,12 @@ namespace Game.Tests {
       [Fact]
       public void BackgroundClassesLoadInUpdateLoading() {
          GameData.Load();
+         // A game run by an earlier test may have loaded them all: BackgroundLoaded goes back on the queue as init left it.
+         List<Type> queue = (List<Type>)typeof(LoadableMgr).GetField("background_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LoadableMgr.Instance);
+         if(!queue.Contains(typeof(BackgroundLoaded))) {
+            queue.Add(typeof(BackgroundLoaded));
+            BackgroundLoaded.Speed = 0f;
+         }
          Assert.False(LoadableMgr.Instance.isFinishedBackgroundLoad());
          Assert.Equal(0f, BackgroundLoaded.Speed);
          for(int i = 0; i < 100 && !LoadableMgr.Instance.isFinishedBackgroundLoad(); ++i) {
