@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
+using Sound;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +11,14 @@ namespace Game.Tests {
    public class MenuJobTests {
       private static string NewSave() {
          return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+      }
+
+      /// <summary>Clicks where `screen` shows the first piece of art whose name matches the pattern; returns the screen after.</summary>
+      private static string ClickArt(Player player, string pattern) {
+         Match m = Regex.Match(player.run("screen"), "graphic " + pattern + " at (-?\\d+) (-?\\d+)");
+         Assert.True(m.Success, "no art " + pattern);
+         player.run("click " + m.Groups[1].Value + " " + m.Groups[2].Value);
+         return player.run("screen");
       }
 
       [Fact]
@@ -60,6 +70,33 @@ namespace Game.Tests {
          TestGame.ClickText(player, "OK");
          player.run("frames 60");
          Assert.Equal(MapType.SURVIVAL, GameMgr.Instance.getGameMap().getMapType());
+      }
+   
+      [Fact]
+      public void MusicAndSoundButtonsCycleTheirLevelsAndAreRememberedAfterARestart() {
+         string save = NewSave();
+         Player player = TestGame.Start(save);
+         foreach(string level in new[] { "Muted 0", "Low 0.33", "Mid 0.67", "High 1" }) {
+            string screen = ClickArt(player, "Music\\w+Icon");
+            Assert.Contains("graphic Music" + level.Split(' ')[0] + "Icon", screen);
+            Assert.Contains("sound MUSIC MenuIntro volume " + level.Split(' ')[1] + "\n", screen);
+         }
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         Assert.Contains("graphic MusicMutedIcon", ClickArt(player, "Music\\w+Icon"));
+         Assert.Contains("graphic SoundMutedIcon", ClickArt(player, "Sound\\w+Icon"));
+         Assert.Contains("graphic SoundLowIcon", ClickArt(player, "Sound\\w+Icon"));
+         Assert.Equal(0.33f, SoundMgr.Instance.getSfxVolume());
+
+         // A new program's SoundMgr starts at full volume.
+         SoundMgr.Instance.setMusicVolume(1f);
+         SoundMgr.Instance.setSfxVolume(1f);
+         player = TestGame.Start(save);
+         string menu = player.run("screen");
+         Assert.Contains("graphic MusicMutedIcon", menu);
+         Assert.Contains("graphic SoundLowIcon", menu);
+         Assert.Contains("sound MUSIC MenuIntro volume 0\n", menu);
+         Assert.Equal(0.33f, SoundMgr.Instance.getSfxVolume());
       }
    }
 }
