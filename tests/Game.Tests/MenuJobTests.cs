@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using Ragdoll;
+using Scene;
 using Sound;
 using UnityEngine;
 using Xunit;
@@ -97,6 +99,23 @@ namespace Game.Tests {
          Assert.Contains("graphic SoundLowIcon", menu);
          Assert.Contains("sound MUSIC MenuIntro volume 0\n", menu);
          Assert.Equal(0.33f, SoundMgr.Instance.getSfxVolume());
+      }
+   
+      [Fact]
+      public void AClickOrADragOnTheMenuBackgroundPushesTheDebris() {
+         Player player = TestGame.Start();
+         // Two heaps of debris at rest, clear of the buttons (menu viewport space, y down).
+         RagdollParticleType heap = new RagdollParticleType(new Range(10f, 10f), new Range(0f, 0f), Color.white);
+         RagdollParticleObject clicked = RagdollMgr.Instance.createRagdollParticleObject(heap, new Vector2(400f, 130f));
+         RagdollParticleObject dragged = RagdollMgr.Instance.createRagdollParticleObject(heap, new Vector2(400f, 190f));
+         // The Player's y counts from the bottom.
+         Vector2 left = SceneMgr.Instance.fromViewportSpace(new Vector2(390f, 130f), ViewportType.MENU);
+         player.run("click " + left.x + " " + (ViewportType.SCREEN_HEIGHT - left.y));
+         left = SceneMgr.Instance.fromViewportSpace(new Vector2(300f, 190f), ViewportType.MENU);
+         player.run("drag " + left.x + " " + (ViewportType.SCREEN_HEIGHT - left.y) + " " + (left.x + 90f) + " " + (ViewportType.SCREEN_HEIGHT - left.y));
+         player.run("frames 30");
+         Assert.All(clicked.particles_, p => Assert.True(p.pos_.x > 405f));
+         Assert.All(dragged.particles_, p => Assert.True(p.pos_.x > 401f));
       }
    }
 }
