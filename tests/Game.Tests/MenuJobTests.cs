@@ -117,5 +117,21 @@ namespace Game.Tests {
          Assert.All(clicked.particles_, p => Assert.True(p.pos_.x > 405f));
          Assert.All(dragged.particles_, p => Assert.True(p.pos_.x > 401f));
       }
+   
+      [Fact]
+      public void BackOnTheMenuAsksToExitTheGameNoClosesTheQuestionYesQuits() {
+         Player player = TestGame.Start();
+         player.run("key Backspace");
+         player.run("frames 30");
+         Assert.Contains("text \"EXIT GAME?\" at 240 178", player.run("screen"));
+         // Under the question: yes (a tick) on the left, no (a cross) on the right.
+         player.run("click 275 144");
+         player.run("frames 60");
+         Assert.DoesNotContain("EXIT GAME?", player.run("screen"));
+         Assert.False(player.done);
+         player.run("key Backspace");
+         player.run("click 205 144");
+         Assert.True(player.done);
+      }
    }
 }
