@@ -96,14 +96,21 @@ namespace Input {
       private void updateObjects() {
          List<InteractiveObject> active = new List<InteractiveObject>(objects_);
          active.Sort(InteractiveObject.CompareTopFirst);
-         bool claimed = false;
+         // The objects under the mouse are found before any callback runs, so each of them gets
+         // the mouse even when a callback above it (a window closing) removes it.
+         List<InteractiveObject> under = new List<InteractiveObject>();
          foreach(InteractiveObject obj in active) {
-            // A callback may have removed an object further down the list or changed the group.
-            if(obj.inBroadphase_ && obj.inGroup(group_)) {
-               bool over = !claimed && obj.isUnder(mousePos_);
-               if(over && !obj.isPassThrough()) {
-                  claimed = true;
+            if(obj.inGroup(group_) && obj.isUnder(mousePos_)) {
+               under.Add(obj);
+               if(!obj.isPassThrough()) {
+                  break;
                }
+            }
+         }
+         foreach(InteractiveObject obj in active) {
+            bool over = under.Contains(obj);
+            // A callback may have removed an object further down the list or changed the group.
+            if(over || (obj.inBroadphase_ && obj.inGroup(group_))) {
                obj.dispatch(over, leftMouse_);
             }
          }
