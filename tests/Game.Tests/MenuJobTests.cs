@@ -192,5 +192,37 @@ namespace Game.Tests {
          Assert.True(PlayerStats.Instance.isTowerUnlocked(TowerType.BOOST_TOWER));
          Assert.Equal(50u, PlayerStats.Instance.getEnergy());
       }
+   
+      [Fact]
+      public void InTheEditorUnlockWinsTheMapsAndAddsEnergyAndResetClearsTheSavedProgress() {
+         string save = NewSave();
+         Player player = TestGame.Start(save, true);
+         // UNLOCK wins the maps that the progress lists: those the world map has shown.
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         TestGame.ClickText(player, "BACK");
+         player.run("frames 200");
+         TestGame.ClickText(player, "UNLOCK");
+         Assert.Equal(1000u, PlayerStats.Instance.getEnergy());
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         // 8 servers and a challenge map, each with 3 trophies and the shield's.
+         Assert.Matches("text \"36\" at \\d+ 303", player.run("screen"));
+
+         // The end-of-campaign window shows: its tick, under the text, closes it.
+         player.run("click 240 105");
+         player.run("frames 60");
+         TestGame.ClickText(player, "BACK");
+         player.run("frames 200");
+         TestGame.ClickText(player, "RESET");
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         Assert.Matches("text \"0\" at \\d+ 303", player.run("screen"));
+         TestGame.ClickText(player, "BACK");
+         player.run("frames 60");
+         TestGame.Start(save);
+         Assert.Equal(0u, PlayerStats.Instance.getEnergy());
+         Assert.Equal(0, PlayerStats.Instance.getTrophiesUnlocked());
+      }
    }
 }
