@@ -24,6 +24,14 @@ namespace Game.Tests {
          return player;
       }
 
+      /// <summary>Clicks a map's button on the world map: its base, 35 pixels under its name.</summary>
+      private static void ClickMap(Player player, string name) {
+         Match m = Regex.Match(player.run("screen"), "text \"" + name + "\" at (-?\\d+) (-?\\d+)");
+         Assert.True(m.Success, "no map " + name);
+         player.run("click " + m.Groups[1].Value + " " + (int.Parse(m.Groups[2].Value) - 35));
+         player.run("frames 60");
+      }
+
       private static void Win(PlayerMapStats stats) {
          stats.setHasWon(true);
          stats.setTrophyCount(3);
@@ -119,6 +127,9 @@ namespace Game.Tests {
       [Fact]
       public void AClickOrADragOnTheMenuBackgroundPushesTheDebris() {
          Player player = TestGame.Start();
+         // A new program has no debris yet: what earlier Players left would crowd out the newest.
+         RagdollMgr.Instance.setGraphicLevel(RagdollGraphicLevel.NONE);
+         RagdollMgr.Instance.setGraphicLevel(RagdollGraphicLevel.MID);
          // Two heaps of debris at rest, clear of the buttons (menu viewport space, y down).
          RagdollParticleType heap = new RagdollParticleType(new Range(10f, 10f), new Range(0f, 0f), Color.white);
          RagdollParticleObject clicked = RagdollMgr.Instance.createRagdollParticleObject(heap, new Vector2(400f, 130f));
@@ -223,6 +234,134 @@ namespace Game.Tests {
          TestGame.Start(save);
          Assert.Equal(0u, PlayerStats.Instance.getEnergy());
          Assert.Equal(0, PlayerStats.Instance.getTrophiesUnlocked());
+      }
+
+      [Fact]
+      public void AMapButtonShowsItsInfoAndStartsItsLevelByPlayOrASecondClickUnlessLocked() {
+         string save = NewSave();
+         Player player = TestGame.Start(save);
+         PlayerMapStats first = PlayerStats.Instance.getMapStats(0, MapType.NORMAL);
+         first.setHasWon(true);
+         first.setScore(900);
+         first.setTrophyCount(2);
+         PlayerStats.Instance.save();
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         // Server 1's high score, its next trophy (Map01's third, at 1200) and its creature kinds.
+         ClickMap(player, "SERVER 1");
+         string screen = player.run("screen");
+         Assert.Contains("text \"SCORE : 900\"", screen);
+         Assert.Contains("text \"AT 1200\"", screen);
+         Assert.Contains("graphic Normal at 238 82", screen);
+         // Server 3 waits for server 2: a lock, no play; a second click does nothing.
+         ClickMap(player, "SERVER 3");
+         ClickMap(player, "SERVER 3");
+         player.run("frames 60");
+         screen = player.run("screen");
+         Assert.Contains("text \"MUST SECURE SERVER 2\"", screen);
+         Assert.DoesNotContain("START", screen);
+         Assert.Contains("graphic FastLeader", screen);
+         ClickMap(player, "SERVER 2");
+         TestGame.ClickText(player, "START");
+         player.run("frames 120");
+         // Map02, the level of server 2, opens 2 tower buttons.
+         Assert.Equal(2, GameMgr.Instance.getGameMap().getNumberOfTowers());
+
+         // On entry the last open server (2) is chosen: one click on it starts it.
+         player = TestGame.Start(save);
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         Game before = GameMgr.Instance.getGame();
+         ClickMap(player, "SERVER 2");
+         player.run("frames 120");
+         Assert.NotSame(before, GameMgr.Instance.getGame());
+      }
+
+      [Fact]
+      public void TheInfoBarsCreatureButtonsOpenTheCreatureInfoWindow() {
+         Player player = TestGame.Start();
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         ClickArt(player, "Normal");
+         Assert.Contains("text \"Basic glitch\"", player.run("screen"));
+         // A click elsewhere closes it.
+         player.run("click 300 200");
+         player.run("frames 60");
+         Assert.DoesNotContain("Basic glitch", player.run("screen"));
+      }
+
+      [Fact]
+      public void TheWorldMapPansByDragOpensResearchAndReturnsToTheMenuByButtonOrKey() {
+         Player player = TestGame.Start();
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         Match before = Regex.Match(player.run("screen"), "text \"SERVER 1\" at (-?\\d+) (-?\\d+)");
+         player.run("drag 300 200 200 200");
+         player.run("frames 120");
+         Match after = Regex.Match(player.run("screen"), "text \"SERVER 1\" at (-?\\d+) (-?\\d+)");
+         Assert.True(int.Parse(after.Groups[1].Value) <= int.Parse(before.Groups[1].Value) - 100);
+         Assert.Equal(before.Groups[2].Value, after.Groups[2].Value);
+
+         TestGame.ClickText(player, "TECH");
+         player.run("frames 120");
+         Assert.Contains("text \"UTILITY\"", player.run("screen"));
+         TestGame.ClickText(player, "OK");
+         player.run("frames 120");
+         Assert.DoesNotContain("UTILITY", player.run("screen"));
+         TestGame.ClickText(player, "BACK");
+         player.run("frames 120");
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         player.run("key Backspace");
+         player.run("frames 120");
+         Assert.Contains("text \"CAMPAIGN\"", player.run("screen"));
+      }
+
+      [Fact]
+      public void ChallengeMapsOpenWith15TrophiesAndTheEndWindowShowsOnceTheLastServerIsWon() {
+         string save = NewSave();
+         Player player = TestGame.Start(save);
+         for(int id = 0; id < 3; ++id) {
+            Win(PlayerStats.Instance.getMapStats(id, MapType.NORMAL));
+         }
+         PlayerStats.Instance.save();
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         ClickMap(player, "CHALLENGE 1");
+         Assert.Contains("text \"REQUIRES 15 STARS\"", player.run("screen"));
+         TestGame.ClickText(player, "BACK");
+         player.run("frames 120");
+
+         // 16 trophies open it.
+         Win(PlayerStats.Instance.getMapStats(3, MapType.NORMAL));
+         PlayerStats.Instance.save();
+         player = TestGame.Start(save);
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         Assert.DoesNotContain("SERVERS DEFENDED", player.run("screen"));
+         ClickMap(player, "CHALLENGE 1");
+         string screen = player.run("screen");
+         Assert.Contains("text \"AT 1000\"", screen);
+         Assert.Contains("text \"START\"", screen);
+         TestGame.ClickText(player, "BACK");
+         player.run("frames 120");
+
+         for(int id = 4; id < 8; ++id) {
+            Win(PlayerStats.Instance.getMapStats(id, MapType.NORMAL));
+         }
+         PlayerStats.Instance.save();
+         player = TestGame.Start(save);
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         Assert.Contains("text \"SERVERS DEFENDED\"", player.run("screen"));
+         // Its tick, under the text, closes it; it does not come back.
+         player.run("click 240 105");
+         player.run("frames 60");
+         TestGame.ClickText(player, "BACK");
+         player.run("frames 120");
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 120");
+         Assert.DoesNotContain("SERVERS DEFENDED", player.run("screen"));
       }
    }
 }
