@@ -96,22 +96,17 @@ namespace Input {
       private void updateObjects() {
          List<InteractiveObject> active = new List<InteractiveObject>(objects_);
          active.Sort(InteractiveObject.CompareTopFirst);
-         // The objects under the mouse are found before any callback runs, so each of them gets
-         // the mouse even when a callback above it (a window closing) removes it.
-         List<InteractiveObject> under = new List<InteractiveObject>();
-         foreach(InteractiveObject obj in active) {
-            if(obj.inGroup(group_) && obj.isUnder(mousePos_)) {
-               under.Add(obj);
-               if(!obj.isPassThrough()) {
-                  break;
-               }
-            }
+         bool[] over = new bool[active.Count];
+         bool claimed = false;
+         for(int i = 0; i < active.Count; ++i) {
+            over[i] = !claimed && active[i].inGroup(group_) && active[i].isUnder(mousePos_);
+            claimed |= over[i] && !active[i].isPassThrough();
          }
-         foreach(InteractiveObject obj in active) {
-            bool over = under.Contains(obj);
-            // A callback may have removed an object further down the list or changed the group.
-            if(over || (obj.inBroadphase_ && obj.inGroup(group_))) {
-               obj.dispatch(over, leftMouse_);
+         // Bottom first: a window's button acts before the pass-through catcher above it closes the window.
+         for(int i = active.Count - 1; i >= 0; --i) {
+            // A callback may have removed an object or changed the group.
+            if(active[i].inBroadphase_ && active[i].inGroup(group_)) {
+               active[i].dispatch(over[i], leftMouse_);
             }
          }
       }
