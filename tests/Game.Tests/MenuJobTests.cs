@@ -61,7 +61,7 @@ namespace Game.Tests {
          Assert.Matches("graphic (Normal|Fast|Slow|Jump|Flying|Swarm|Zombie|Tank|Immune|Shield) at", screen);
          Assert.Matches("\\d\\d VectorArt", screen);
       }
-   
+
       [Fact]
       public void CampaignLeadsToTheWorldMap() {
          Player player = TestGame.Start();
@@ -96,7 +96,7 @@ namespace Game.Tests {
          player.run("frames 60");
          Assert.Equal(MapType.SURVIVAL, GameMgr.Instance.getGameMap().getMapType());
       }
-   
+
       [Fact]
       public void MusicAndSoundButtonsCycleTheirLevelsAndAreRememberedAfterARestart() {
          string save = NewSave();
@@ -123,7 +123,7 @@ namespace Game.Tests {
          Assert.Contains("sound MUSIC MenuIntro volume 0\n", menu);
          Assert.Equal(0.33f, SoundMgr.Instance.getSfxVolume());
       }
-   
+
       [Fact]
       public void AClickOrADragOnTheMenuBackgroundPushesTheDebris() {
          Player player = TestGame.Start();
@@ -143,7 +143,7 @@ namespace Game.Tests {
          Assert.All(clicked.particles_, p => Assert.True(p.pos_.x > 405f));
          Assert.All(dragged.particles_, p => Assert.True(p.pos_.x > 401f));
       }
-   
+
       [Fact]
       public void BackOnTheMenuAsksToExitTheGameNoClosesTheQuestionYesQuits() {
          Player player = TestGame.Start();
@@ -159,51 +159,7 @@ namespace Game.Tests {
          player.run("click 205 144");
          Assert.True(player.done);
       }
-   
-      [Fact]
-      public void ResearchUnlocksAndEquipsTowerTypesAsTheLocksAllowAndTheChoiceIsSaved() {
-         string save = NewSave();
-         Player player = OpenResearch(TestGame.Start(save));
-         // Before server 6 is won only the first type of each group is open; none can be bought.
-         string screen = player.run("screen");
-         Assert.DoesNotContain("LockIcon", screen);
-         Assert.Contains("text \"SECURE SERVER\\n1 TO UNLOCK\\nDELAY PROGRAMS\"", screen);
 
-         for(int id = 1; id <= 5; ++id) {
-            Win(PlayerStats.Instance.getMapStats(id, MapType.NORMAL));
-         }
-         Win(PlayerStats.Instance.getMapStats(0, MapType.CHALLENGE));
-         PlayerStats.Instance.addEnergy(100);
-         PlayerStats.Instance.save();
-         TestGame.ClickText(player, "OK");
-         player.run("frames 60");
-         player = OpenResearch(TestGame.Start(save));
-         // 24 trophies: Optimize (15) can be bought (a lock on it); Storm (20) waits for server 1, Debuff's next type for 25 trophies.
-         screen = player.run("screen");
-         Match boost = Assert.Single(Regex.Matches(screen, "graphic LockIcon at (\\d+) (\\d+)"));
-         Match utility = Regex.Match(screen, "text \"UTILITY\" at (\\d+) (\\d+)");
-         player.run("click " + boost.Groups[1] + " " + boost.Groups[2]);
-         player.run("frames 30");
-         TestGame.ClickText(player, "UNLOCK FOR");
-         player.run("frames 30");
-         screen = player.run("screen");
-         Assert.Contains("text \"OPTIMIZE EQUIPPED\"", screen);
-         Assert.Matches("text \"50\" at \\d+ 303", screen);
-         // Ping stands over the UTILITY label and takes Optimize's place; then Optimize takes it back.
-         player.run("click " + utility.Groups[1] + " " + (int.Parse(utility.Groups[2].Value) + 35));
-         Assert.Contains("text \"PING EQUIPPED\"", player.run("screen"));
-         Assert.True(PlayerStats.Instance.isSelected(TowerType.BASIC_TOWER));
-         player.run("click " + boost.Groups[1] + " " + boost.Groups[2]);
-         Assert.Contains("text \"OPTIMIZE EQUIPPED\"", player.run("screen"));
-         TestGame.ClickText(player, "OK");
-         player.run("frames 60");
-
-         TestGame.Start(save);
-         Assert.True(PlayerStats.Instance.isSelected(TowerType.BOOST_TOWER));
-         Assert.True(PlayerStats.Instance.isTowerUnlocked(TowerType.BOOST_TOWER));
-         Assert.Equal(50u, PlayerStats.Instance.getEnergy());
-      }
-   
       [Fact]
       public void InTheEditorUnlockWinsTheMapsAndAddsEnergyAndResetClearsTheSavedProgress() {
          string save = NewSave();
@@ -362,6 +318,50 @@ namespace Game.Tests {
          TestGame.ClickText(player, "CAMPAIGN");
          player.run("frames 120");
          Assert.DoesNotContain("SERVERS DEFENDED", player.run("screen"));
+      }
+
+      [Fact]
+      public void ResearchUnlocksAndEquipsTowerTypesAsTheLocksAllowAndTheChoiceIsSaved() {
+         string save = NewSave();
+         Player player = OpenResearch(TestGame.Start(save));
+         // Before server 6 is won only the first type of each group is open; none can be bought.
+         string screen = player.run("screen");
+         Assert.DoesNotContain("LockIcon", screen);
+         Assert.Contains("text \"SECURE SERVER\\n1 TO UNLOCK\\nDELAY PROGRAMS\"", screen);
+
+         for(int id = 1; id <= 5; ++id) {
+            Win(PlayerStats.Instance.getMapStats(id, MapType.NORMAL));
+         }
+         Win(PlayerStats.Instance.getMapStats(0, MapType.CHALLENGE));
+         PlayerStats.Instance.addEnergy(100);
+         PlayerStats.Instance.save();
+         TestGame.ClickText(player, "OK");
+         player.run("frames 60");
+         player = OpenResearch(TestGame.Start(save));
+         // 24 trophies: Optimize (15) can be bought (a lock on it); Storm (20) waits for server 1, Debuff's next type for 25 trophies.
+         screen = player.run("screen");
+         Match boost = Assert.Single(Regex.Matches(screen, "graphic LockIcon at (\\d+) (\\d+)"));
+         Match utility = Regex.Match(screen, "text \"UTILITY\" at (\\d+) (\\d+)");
+         player.run("click " + boost.Groups[1] + " " + boost.Groups[2]);
+         player.run("frames 30");
+         TestGame.ClickText(player, "UNLOCK FOR");
+         player.run("frames 30");
+         screen = player.run("screen");
+         Assert.Contains("text \"OPTIMIZE EQUIPPED\"", screen);
+         Assert.Matches("text \"50\" at \\d+ 303", screen);
+         // Ping stands over the UTILITY label and takes Optimize's place; then Optimize takes it back.
+         player.run("click " + utility.Groups[1] + " " + (int.Parse(utility.Groups[2].Value) + 35));
+         Assert.Contains("text \"PING EQUIPPED\"", player.run("screen"));
+         Assert.True(PlayerStats.Instance.isSelected(TowerType.BASIC_TOWER));
+         player.run("click " + boost.Groups[1] + " " + boost.Groups[2]);
+         Assert.Contains("text \"OPTIMIZE EQUIPPED\"", player.run("screen"));
+         TestGame.ClickText(player, "OK");
+         player.run("frames 60");
+
+         TestGame.Start(save);
+         Assert.True(PlayerStats.Instance.isSelected(TowerType.BOOST_TOWER));
+         Assert.True(PlayerStats.Instance.isTowerUnlocked(TowerType.BOOST_TOWER));
+         Assert.Equal(50u, PlayerStats.Instance.getEnergy());
       }
    }
 }
