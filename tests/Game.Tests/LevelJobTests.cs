@@ -1,0 +1,192 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests {
+   /// <summary>Playing a level, driven as a player does (the level's end is in LevelFlowTests).</summary>
+   [Collection("GameData")]
+   public class LevelJobTests {
+      /// <summary>A new player who has won the maps before map id, and chose the given towers, starts it from the world map.</summary>
+      internal static Player Play(int id, params TowerType[] towers) {
+         Player player = TestGame.Start();
+         for(int i = 0; i < id; ++i) {
+            PlayerStats.Instance.getMapStats(i, MapType.NORMAL).setHasWon(true);
+         }
+         foreach(TowerType type in towers) {
+            PlayerStats.Instance.unlockTower(type);
+            PlayerStats.Instance.selectTower(type);
+         }
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 60");
+         TestGame.ClickText(player, "START");
+         player.run("frames 120");
+         return player;
+      }
+
+      /// <summary>Runs frames, killing a creature in each, as towers would.</summary>
+      internal static void Defend(Player player, int frames) {
+         for(int i = 0; i < frames; ++i) {
+            GameMgr.Instance.getSpawningMgr().killACreature();
+            player.run("frames 1");
+         }
+      }
+
+      [Fact]
+      public void ABuilderBuildsOnAFreeCellAndRefusesATakenCellAClosedPathAndTooFewMinerals() {
+         Player player = Play(0);
+         Game game = GameMgr.Instance.getGame();
+         TowerMgr towers = GameMgr.Instance.getTowerMgr();
+         // A second click on the tower button, ESCAPE and the right button each close its builder.
+         foreach(string close in new[] { "click 105 12", "key Escape", "key Mouse1" }) {
+            player.run("click 105 12");
+            Assert.Contains("CancelIcon", player.run("screen"));
+            player.run(close);
+            Assert.DoesNotContain("CancelIcon", player.run("screen"));
+         }
+         // Ping costs 5 of the map's 20. Towers ring the spawn point; the build cooldown runs once the waves start.
+         player.run("key E");
+         player.run("click 73 167");
+         Assert.Equal(15u, game.getMinerals());
+         TestGame.ClickText(player, "START");
+         foreach(string cell in new[] { "100 153", "87 127" }) {
+            player.run("frames 130");
+            player.run("key E");
+            player.run("click " + cell);
+         }
+         player.run("frames 130");
+         // The ring's last side would close the spawn point in; the next cell overlaps a tower; the
+         // map's border is walled; then money runs out.
+         player.run("key E");
+         player.run("click 60 140");
+         player.run("click 60 154");
+         player.run("click 400 300");
+         game.removeMinerals(game.getMinerals());
+         player.run("click 200 250");
+         player.run("frames 150");
+         string screen = player.run("screen");
+         Assert.Contains("Cannot block path", screen);
+         Assert.Contains("Cannot install on tower programs", screen);
+         Assert.Contains("Cannot install in that sector", screen);
+         Assert.Contains("Not enough data credits", screen);
+         Assert.Equal(3, towers.getTowersBuilt());
+      }
+   
+
+      [Fact]
+      public void ABuiltTowerShowsItsWindowUpgradesWhenPaidRelocatesAndSellsForItsRefund() {
+         Player player = Play(7, TowerType.BLINK_TOWER);
+         Game game = GameMgr.Instance.getGame();
+         // Relocate costs 14 of the map's 35, its levels 12 and 16.
+         player.run("key E");
+         player.run("click 200 200");
+         player.run("click 200 200");
+         Assert.Contains("text \"Relocate v1.0\"", player.run("screen"));
+         player.run("key U");
+         player.run("key U");
+         Assert.Equal(9u, game.getMinerals());
+         Assert.Contains("text \"Relocate v1.1\"", player.run("screen"));
+         TestGame.ClickText(player, "RELOCATE");
+         player.run("click 300 250");
+         player.run("frames 60");
+         player.run("click 293 253");
+         // Before the waves start every level is refunded in full.
+         string screen = player.run("screen");
+         Assert.DoesNotContain("graphic TowerBlur at 200 200", screen);
+         Assert.Contains("text \"26\"", screen);
+         TestGame.ClickText(player, "SELL");
+         Assert.Equal(35u, game.getMinerals());
+         Assert.Equal(0, GameMgr.Instance.getTowerMgr().getTowersBuilt());
+      }
+
+      /// <summary>Builds the first tower with the clicks given, starts the waves and tells whether in 5 s a creature makes a step from a to b that passes test.</summary>
+      private static bool ACreatureSteps(Player player, Func<Vector2, Vector2, bool> test, params string[] clicks) {
+         player.run("key E");
+         foreach(string click in clicks) {
+            player.run("click " + click);
+         }
+         TestGame.ClickText(player, "START");
+         // The map's first creatures change form (flying ones take no path), so a plain one joins them at the middle spawn point.
+         GameMgr.Instance.getSpawningMgr().createDelayedCreature(0f, new Vector2(73.33f, 160f), CreatureType.NORMAL, 100f, 0f, 0);
+         Dictionary<Creature, Vector2> last = new Dictionary<Creature, Vector2>();
+         for(int i = 0; i < 300; ++i) {
+            player.run("frames 1");
+            foreach(Creature c in GameMgr.Instance.getSpawningMgr().getAllCreatures()) {
+               if(last.ContainsKey(c) && test(last[c], c.getPosition())) {
+                  return true;
+               }
+               last[c] = c.getPosition();
+            }
+         }
+         return false;
+      }
+
+      [Fact]
+      public void CreaturesPassThroughAPortalAndVisitADecoyFirst() {
+         // From the spawn points at x 73 creatures walk toward the base at x 380, and from the top one (y 100) along y 100.
+         Assert.True(ACreatureSteps(Play(7, TowerType.PORTAL_TOWER), (a, b) => a.x < 150f && b.x > 300f, "100 160", "340 160"));
+         Assert.True(ACreatureSteps(Play(7, TowerType.DECOY_TOWER), (a, b) => (b - new Vector2(120f, 60f)).magnitude < 20f, "120 260"));
+      }
+
+      [Fact]
+      public void TheChallengeMapsSettingsForbidUpgrades() {
+         Player player = TestGame.Start();
+         // Five maps won with every trophy open the challenge map.
+         for(int i = 0; i < 5; ++i) {
+            PlayerStats.Instance.getMapStats(i, MapType.NORMAL).setHasWon(true);
+            PlayerStats.Instance.getMapStats(i, MapType.NORMAL).setTrophyCount(3);
+         }
+         TestGame.ClickText(player, "CAMPAIGN");
+         player.run("frames 60");
+         // The world map is dragged to bring the challenge map in view, which is then selected and started.
+         Match m = Regex.Match(player.run("screen"), "text \"CHALLENGE 1\" at (-?\\d+) (-?\\d+)");
+         player.run("drag 200 200 " + (440 - int.Parse(m.Groups[1].Value)) + " 200");
+         m = Regex.Match(player.run("screen"), "text \"CHALLENGE 1\" at (-?\\d+) (-?\\d+)");
+         player.run("click " + m.Groups[1].Value + " " + (int.Parse(m.Groups[2].Value) - 35));
+         player.run("click " + m.Groups[1].Value + " " + (int.Parse(m.Groups[2].Value) - 36));
+         player.run("frames 120");
+         Assert.Equal(MapType.CHALLENGE, GameMgr.Instance.getGameMap().getMapType());
+         // Lag has three levels, but no upgrade is offered.
+         player.run("key R");
+         player.run("click 200 200");
+         player.run("click 200 200");
+         string screen = player.run("screen");
+         Assert.Contains("text \"Lag v1.0\"", screen);
+         Assert.DoesNotContain("UPGRADE", screen);
+      }
+
+      /// <summary>The seconds the wave preview counts down to the next wave.</summary>
+      private static int NextWaveIn(Player player) {
+         return int.Parse(Regex.Match(player.run("screen"), "text \"IN 0:(\\d\\d)\"").Groups[1].Value);
+      }
+
+      [Fact]
+      public void StartBeginsTheWavesOnceATowerStandsAndSkipBringsTheNextOneForABonusOnceIn10Seconds() {
+         Player player = Play(0);
+         Game game = GameMgr.Instance.getGame();
+         GameStats stats = GameMgr.Instance.getGameStats();
+         TestGame.ClickText(player, "START");
+         player.run("frames 150");
+         Assert.Contains("Must install tower programs", player.run("screen"));
+         Assert.Equal(float.MaxValue, game.getStartSpawningTime());
+         player.run("key E");
+         player.run("click 200 250");
+         TestGame.ClickText(player, "START");
+         Assert.NotEqual(float.MaxValue, game.getStartSpawningTime());
+         int next = NextWaveIn(player);
+         player.run("frames 60");
+         Assert.Equal(next - 1, NextWaveIn(player));
+         TestGame.ClickText(player, "SKIP");
+         float bonus = stats.getTimeMultiplier();
+         Assert.True(bonus > 1f);
+         Assert.Contains("% Bonus\"", player.run("screen"));
+         TestGame.ClickText(player, "SKIP");
+         Assert.Equal(bonus, stats.getTimeMultiplier());
+         Defend(player, 600);
+         TestGame.ClickText(player, "SKIP");
+         Assert.True(stats.getTimeMultiplier() > bonus);
+      }
+   }
+}
