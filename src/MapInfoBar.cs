@@ -10,9 +10,6 @@ using UnityEngine;
 using Sound;
 using Collision;
 using Util;
-using TweenData = GameUtil.TweenData;
-using Tween = GameUtil.Tween;
-using Item = GameUtil.Item;
 
 using Base = Game.Base;
 using StatType = Game.StatType;

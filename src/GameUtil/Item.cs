@@ -1,4 +1,0 @@
-namespace GameUtil {
-   /// <summary>Named by src/MapInfoBar.cs's usings only; nothing in the game uses it yet.</summary>
-   public class Item {}
-}
