@@ -49,10 +49,6 @@ namespace UnityEngine {
       public static void Log(object message) {
          System.Console.WriteLine(message);
       }
-
-      public static void LogError(object message) {
-         System.Console.Error.WriteLine(message);
-      }
    }
 
    public class GUILayoutOption {

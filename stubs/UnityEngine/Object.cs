@@ -36,15 +36,9 @@ namespace UnityEngine {
          transform = new Transform();
          attach(transform);
          foreach(Type t in components) {
-            AddComponent(t);
+            attach((Component)Activator.CreateInstance(t));
          }
          Live.Add(this);
-      }
-
-      public Component AddComponent(Type type) {
-         Component c = (Component)Activator.CreateInstance(type);
-         attach(c);
-         return c;
       }
 
       private void attach(Component c) {
@@ -84,8 +78,6 @@ namespace UnityEngine {
       public void SetActive(bool value) {
          active_ = value;
       }
-
-      public bool activeSelf { get { return active_; } }
 
       /// <summary>Active itself and through every parent, as Unity's activeInHierarchy.</summary>
       public bool activeInHierarchy {

@@ -15,14 +15,6 @@ namespace UnityEngine {
       public float magnitude { get { return (float)System.Math.Sqrt(x * x + y * y); } }
       public float sqrMagnitude { get { return x * x + y * y; } }
 
-      public Vector2 normalized {
-         get {
-            Vector2 v = this;
-            v.Normalize();
-            return v;
-         }
-      }
-
       /// <summary>As Unity: a vector shorter than 1e-5 becomes zero.</summary>
       public void Normalize() {
          float mag = magnitude;

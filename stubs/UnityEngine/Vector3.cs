@@ -13,8 +13,6 @@ namespace UnityEngine {
 
       public Vector3(float x, float y) : this(x, y, 0f) {}
 
-      public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
-
       /// <summary>As Unity: t is clamped to [0, 1].</summary>
       public static Vector3 Lerp(Vector3 a, Vector3 b, float t) {
          t = Mathf.Clamp01(t);
