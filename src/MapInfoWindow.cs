@@ -80,8 +80,8 @@ namespace Game {
             float alpha = bgObj_.getAlpha();
 
             if (close_) {
-                // Alpha is not clamped. It keeps rising past 1 while open and drops below 0 on the
-                // frame the fade-out ends.
+                // setAlpha keeps the window's alpha within 0..1; this one drops below 0 on the frame
+                // the fade-out ends.
                 alpha -= elapsedTime / FADE_OUT_TIME;
             }
             else {

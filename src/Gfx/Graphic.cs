@@ -165,7 +165,7 @@ namespace Gfx {
       }
 
       public void setAlpha(float alpha) {
-         alpha_ = alpha;
+         alpha_ = Mathf.Clamp01(alpha);
       }
 
       /// <summary>Advances animations by elapsedTime.</summary>

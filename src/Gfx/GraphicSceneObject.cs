@@ -113,7 +113,7 @@ namespace Gfx {
       }
 
       public void setAlpha(float alpha) {
-         alpha_ = alpha;
+         alpha_ = Mathf.Clamp01(alpha);
       }
 
       /// <summary>Stops the animation where it is.</summary>

@@ -254,6 +254,8 @@ namespace Game.Tests {
          Match m = Regex.Match(player.run("screen"), "graphic Energy at (-?\\d+) (-?\\d+)");
          player.run("click " + m.Groups[1].Value + " " + m.Groups[2].Value);
          Assert.Equal(1u, game.getEnergy());
+         // The energy counter (top left) shows the change.
+         Assert.Contains("text \"1\" at 34 303", player.run("screen"));
       }
 
       [Fact]
