@@ -201,6 +201,7 @@ namespace Game {
             }
          }
 
+         GameMgr.Instance.getSpawningMgr().updateSeenCreatures();
          PlayerStats.Instance.addEnergy(energy_);
          PlayerStats.Instance.save();
       }

@@ -88,7 +88,7 @@ namespace Game.Tests {
          PlayerStats stats = PlayerStats.Instance;
          return string.Join(" ", stats.getMapStats(5, MapType.NORMAL), stats.getMapStats(0, MapType.SURVIVAL), stats.getTrophiesUnlocked(),
             stats.getEnergy(), string.Join(",", Enumerable.Range(0, TowerType.SIZE).Where(i => stats.isTowerUnlocked(TowerType.Typecast(i)))), string.Join(",", stats.getTowerTypes()),
-            stats.hasSeenCreature(CreatureType.TANK), stats.seenResearchTutorial(), stats.getMusicLevel(), stats.getSoundLevel());
+            string.Join(",", Enumerable.Range(0, CreatureType.SIZE.val_).Where(i => stats.hasSeenCreature(CreatureType.Typecast(i)))), stats.seenResearchTutorial(), stats.getMusicLevel(), stats.getSoundLevel());
       }
 
       [Fact]
@@ -96,7 +96,6 @@ namespace Game.Tests {
          string save = WonUpToMap5(true);
          // As a survival game's end records it.
          PlayerStats.Instance.getMapStats(0, MapType.SURVIVAL).setScore(640);
-         PlayerStats.Instance.seenCreature(CreatureType.TANK);
          PlayerStats.Instance.save();
          Player player = TestGame.Start(save, true);
          ClickArt(player, "MusicHighIcon");
@@ -104,10 +103,21 @@ namespace Game.Tests {
          TestGame.ClickText(player, "SURVIVAL");
          player.run("frames 120");
          UnlockATower(player);
+         // A survival game whose base falls: its end records its waves' creature types as seen.
+         TestGame.ClickText(player, "OK");
+         player.run("frames 120");
+         CreatureType met = GameMgr.Instance.getGameMap().getWaveInfos().Select(w => w.getCreatureType()).First(t => !PlayerStats.Instance.hasSeenCreature(t));
+         player.run("key E");
+         player.run("click 20 250");
+         TestGame.ClickText(player, "START");
+         for(int i = 0; i < 120 && PlayerStats.Instance.getMapStats(0, MapType.SURVIVAL).getLosses() == 0; ++i) {
+            player.run("frames 60");
+         }
          string progress = Progress();
 
          player = TestGame.Start(save, true);
          Assert.Equal(progress, Progress());
+         Assert.True(PlayerStats.Instance.hasSeenCreature(met));
          Assert.Contains("text \"HIGH SCORE\\n640\"", player.run("screen"));
          TestGame.ClickText(player, "RESET");
          TestGame.Start(save);
