@@ -222,7 +222,8 @@ namespace Game.Tests {
                : type == TowerType.KNOCKBACK_TOWER || type == TowerType.TELEPORT_TOWER ? pushed : hurt;
             Assert.True(acts, type + " hurt " + hurt + " affected " + affected + " pushed " + pushed + " boost " + boost);
          }
-         // A creature of the wave that changes form just as its shield breaks frees that shield while its burst plays.
+         // A creature of the wave that changes form just as its shield breaks frees that shield while its burst plays; the burst emits on.
+         Func<int> particles = () => int.Parse(Regex.Match(player.run("screen"), "(\\d+) Particle").Groups[1].Value);
          Creature changer;
          while((changer = GameMgr.Instance.getSpawningMgr().getAllCreatures().FirstOrDefault(c => c.hitObj_.getMaxHp() != 1000f)) == null) {
             player.run("frames 1");
@@ -231,8 +232,10 @@ namespace Game.Tests {
          player.run("frames 1");
          changer.hitObj_.applyDmg(changer.hitObj_.getSp());
          player.run("frames 1");
+         int burst = particles();
          changer.change();
          player.run("frames 30");
+         Assert.True(particles() > burst);
       }
 
       [Fact]
