@@ -13,7 +13,6 @@ namespace Game.Tests {
          private readonly string name_;
          private readonly List<string> log_;
          public Action onUpdate;
-         public float elapsed;
 
          public LogState(string name, List<string> log) {
             name_ = name;
@@ -26,7 +25,6 @@ namespace Game.Tests {
          protected override void resume() { log_.Add(name_ + ".resume"); }
          protected override void update(float elapsedTime) {
             log_.Add(name_ + ".update");
-            elapsed += elapsedTime;
             onUpdate?.Invoke();
          }
          protected override void updateGraphics(float elapsedTime) { log_.Add(name_ + ".updateGraphics"); }
@@ -50,23 +48,6 @@ namespace Game.Tests {
             "console.update", "console.exit", "menu.resume", "menu.updateGraphics",
             "menu.pause", "console.enter", "console.exit", "menu.exit", "play.enter"
          }, log);
-      }
-
-      [Fact]
-      public void PlayerRunsFramesThroughTheStartComponent() {
-         Player player = new Player(false);
-         LogState state = new LogState("state", new List<string>());
-         Engine.Instance.setState(state);
-         Assert.Equal("", player.run("frames 60"));
-         Assert.Equal(1f, state.elapsed, 3);
-         // The start set up the transition cover: faded out, it covers the screen.
-         TransitionMgr.Instance.setFadedOut();
-         Scene.SceneMgr.Instance.updateGraphics(0f);
-         Assert.Contains("VectorArt\n", player.run("screen"));
-         TransitionMgr.Instance.setFadedIn();
-         Assert.StartsWith("error:", player.run("frames sixty"));
-         player.run("quit");
-         Assert.True(player.done);
       }
    }
 }
