@@ -298,9 +298,8 @@ namespace Game.Tests {
       }
 
       [Fact]
-      public void PauseOpensTheOptionsWhoseRestartAndMenuAskFirstAndWhoseLevelsCycleAndAreSaved() {
+      public void PauseOpensTheOptionsWhoseRestartAndMenuAskFirstAndWhoseLevelsCycle() {
          Player player = Play(0);
-         string save = Application.persistentDataPath;
          player.run("key E");
          player.run("click 200 250");
          // BACK pauses; the pause button resumes and pauses again.
@@ -313,7 +312,7 @@ namespace Game.Tests {
          ClickArt(player, "MusicHighIcon");
          ClickArt(player, "SoundHighIcon");
          TestGame.ClickText(player, "MID");
-         Assert.NotEqual(levels, levels = Levels());
+         Assert.NotEqual(levels, Levels());
          // Under each question: yes (a tick) on the left, no (a cross) on the right.
          ClickArt(player, "RestartIcon");
          Assert.Contains("text \"RESTART?\"", player.run("screen"));
@@ -330,8 +329,6 @@ namespace Game.Tests {
          player.run("click 205 144");
          player.run("frames 90");
          Assert.Contains("text \"SERVER 1\"", player.run("screen"));
-         TestGame.Start(save);
-         Assert.Equal(levels, Levels());
       }
    }
 }

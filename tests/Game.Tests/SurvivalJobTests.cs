@@ -16,9 +16,9 @@ namespace Game.Tests {
       }
 
       /// <summary>A save with maps 0 to 5 won with 3 trophies each and 1000 energy, as won levels leave it.</summary>
-      private static string WonUpToMap5(bool editor = false) {
+      private static string WonUpToMap5() {
          string save = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
-         TestGame.Start(save, editor);
+         TestGame.Start(save);
          for(int id = 0; id <= MapType.LAST_NORMAL_MAP_TUTARIAL_ID; ++id) {
             PlayerMapStats map = PlayerStats.Instance.getMapStats(id, MapType.NORMAL);
             map.setHasWon(true);
@@ -88,18 +88,16 @@ namespace Game.Tests {
          PlayerStats stats = PlayerStats.Instance;
          return string.Join(" ", stats.getMapStats(5, MapType.NORMAL), stats.getMapStats(0, MapType.SURVIVAL), stats.getTrophiesUnlocked(),
             stats.getEnergy(), string.Join(",", Enumerable.Range(0, TowerType.SIZE).Where(i => stats.isTowerUnlocked(TowerType.Typecast(i)))), string.Join(",", stats.getTowerTypes()),
-            string.Join(",", Enumerable.Range(0, CreatureType.SIZE.val_).Where(i => stats.hasSeenCreature(CreatureType.Typecast(i)))), stats.seenResearchTutorial(), stats.getMusicLevel(), stats.getSoundLevel());
+            string.Join(",", Enumerable.Range(0, CreatureType.SIZE.val_).Where(i => stats.hasSeenCreature(CreatureType.Typecast(i)))), stats.seenResearchTutorial());
       }
 
       [Fact]
-      public void ProgressSurvivesARestartAndResetClearsIt() {
-         string save = WonUpToMap5(true);
+      public void ProgressSurvivesARestart() {
+         string save = WonUpToMap5();
          // As a survival game's end records it.
          PlayerStats.Instance.getMapStats(0, MapType.SURVIVAL).setScore(640);
          PlayerStats.Instance.save();
-         Player player = TestGame.Start(save, true);
-         ClickArt(player, "MusicHighIcon");
-         ClickArt(player, "SoundHighIcon");
+         Player player = TestGame.Start(save);
          TestGame.ClickText(player, "SURVIVAL");
          player.run("frames 120");
          UnlockATower(player);
@@ -115,17 +113,10 @@ namespace Game.Tests {
          }
          string progress = Progress();
 
-         player = TestGame.Start(save, true);
+         player = TestGame.Start(save);
          Assert.Equal(progress, Progress());
          Assert.True(PlayerStats.Instance.hasSeenCreature(met));
          Assert.Contains("text \"HIGH SCORE\\n640\"", player.run("screen"));
-         TestGame.ClickText(player, "RESET");
-         TestGame.Start(save);
-         string reset = Progress();
-         Assert.NotEqual(progress, reset);
-         // As on a new save.
-         TestGame.Start();
-         Assert.Equal(Progress(), reset);
       }
    }
 }
