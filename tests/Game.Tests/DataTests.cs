@@ -90,9 +90,19 @@ namespace Game.Tests {
             Assert.NotNull(CreatureType.Typecast(i).getRagdollType());
          }
 
-         // The world map's rules: research and survival open with normal maps 0-5, tower choice with map 7.
-         Assert.Equal(8, WorldMap.GetMapCount(MapType.NORMAL));
-         Assert.Equal(1, WorldMap.GetMapCount(MapType.CHALLENGE));
+         // The campaign (4 trophies a map): each challenge map opens from the trophies of the maps before it, the
+         // normal ones up to the one it stands beside and the challenge ones, and all of them reach every tower type.
+         int normal = WorldMap.GetMapCount(MapType.NORMAL), challenge = WorldMap.GetMapCount(MapType.CHALLENGE);
+         for(int k = 0; k < challenge; ++k) {
+            int beside = Mathf.CeilToInt((k + 1) * WorldMap.CHALLENGE_MAP_STAR_REQ / 4.0f - k) - 1;
+            Assert.InRange(beside, 0, normal - 1);
+            Assert.True(4 * (beside + 1 + k) >= (k + 1) * WorldMap.CHALLENGE_MAP_STAR_REQ, "challenge map " + (k + 1) + " can't open");
+         }
+         uint highest = 0;
+         for(int i = 0; i < TowerType.SIZE.val_; ++i) {
+            highest = System.Math.Max(highest, TowerType.Typecast(i).getUnlockRequirement());
+         }
+         Assert.True(4 * (normal + challenge) >= highest, "the campaign's trophies don't reach " + highest);
          Assert.NotNull(WorldMap.GetTestMapRef());
       }
 

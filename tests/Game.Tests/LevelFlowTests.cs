@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 namespace Game.Tests {
-   /// <summary>The end of a level on the first map (20 minerals; 41 minions; trophies at 400, 800 and 1200), driven as a player does.</summary>
+   /// <summary>The end of a level on the first map (20 minerals; 41 minions; trophies at 200, 300 and 410), driven as a player does.</summary>
    [Collection("GameData")]
    public class LevelFlowTests {
       /// <summary>Builds a tower in the bottom left corner, out of the creatures' way, and starts the waves.</summary>
@@ -44,16 +44,16 @@ namespace Game.Tests {
             player.run("frames 1");
          }
          Assert.True(stats.hasWon());
-         // 41 minions of 10, times 1.2 for keeping both shields: the first trophy and the shield's.
+         // 41 minions of 10, times 1.2 for keeping both shields: the three trophies and the shield's.
          Assert.Equal(492, stats.getScore());
-         Assert.Equal(1, stats.getTrophyCount());
+         Assert.Equal(3, stats.getTrophyCount());
          Assert.True(stats.hasShieldTrophy());
          player.run("frames 600");
          string screen = player.run("screen");
          Assert.Contains("text \"VICTORY\"", screen);
          Assert.Contains("text \"492\"", screen);
          // The energy gathered in the level (the pickups left at its end too) and the trophies' is the player's.
-         Assert.Equal(game.getEnergy() + 2 * Trophy.TROPHY_ENERGY_VALUE, PlayerStats.Instance.getEnergy());
+         Assert.Equal(game.getEnergy() + 4 * Trophy.TROPHY_ENERGY_VALUE, PlayerStats.Instance.getEnergy());
          // Next leads to the world map, where the next map, open now, is selected.
          LevelJobTests.ClickArt(player, "NextIcon");
          player.run("frames 120");

@@ -173,8 +173,8 @@ namespace Game.Tests {
          Assert.Equal(1000u, PlayerStats.Instance.getEnergy());
          TestGame.ClickText(player, "CAMPAIGN");
          player.run("frames 120");
-         // 8 servers and a challenge map, each with 3 trophies and the shield's.
-         Assert.Matches("text \"36\" at \\d+ 303", player.run("screen"));
+         // 25 servers and 8 challenge maps, each with 3 trophies and the shield's.
+         Assert.Matches("text \"132\" at \\d+ 303", player.run("screen"));
 
          // The end-of-campaign window shows: its tick, under the text, closes it.
          player.run("click 240 105");
@@ -203,11 +203,11 @@ namespace Game.Tests {
          PlayerStats.Instance.save();
          TestGame.ClickText(player, "CAMPAIGN");
          player.run("frames 120");
-         // Server 1's high score, its next trophy (Map01's third, at 1200) and its creature kinds.
+         // Server 1's high score, its next trophy (Map01's third, at 410) and its creature kinds.
          ClickMap(player, "SERVER 1");
          string screen = player.run("screen");
          Assert.Contains("text \"SCORE : 900\"", screen);
-         Assert.Contains("text \"AT 1200\"", screen);
+         Assert.Contains("text \"AT 410\"", screen);
          Assert.Contains("graphic Normal at 238 82", screen);
          // Server 3 waits for server 2: a lock, no play; a second click does nothing.
          ClickMap(player, "SERVER 3");
@@ -297,12 +297,12 @@ namespace Game.Tests {
          Assert.DoesNotContain("SERVERS DEFENDED", player.run("screen"));
          ClickMap(player, "CHALLENGE 1");
          string screen = player.run("screen");
-         Assert.Contains("text \"AT 1000\"", screen);
+         Assert.Contains("text \"AT 540\"", screen);
          Assert.Contains("text \"START\"", screen);
          TestGame.ClickText(player, "BACK");
          player.run("frames 120");
 
-         for(int id = 4; id < 8; ++id) {
+         for(int id = 4; id < WorldMap.GetMapCount(MapType.NORMAL); ++id) {
             Win(PlayerStats.Instance.getMapStats(id, MapType.NORMAL));
          }
          PlayerStats.Instance.save();
