@@ -221,8 +221,9 @@ namespace Game
         private void onClick(bool playSnd)
         {
             // Closes whichever window is open, including this button's own. A second click on the
-            // same slot therefore closes its window, and the check below does not reopen it,
-            // because window_ is already null.
+            // same slot therefore closes its window, and the check below does not reopen it; an
+            // unlock (no click sound) reopens it as the equip window.
+            bool secondClick = playSnd && CurrClickedBtn == this;
             if (CurrClickedBtn != null)
             {
                 CurrClickedBtn.window_.close();
@@ -231,7 +232,7 @@ namespace Game
                 CurrClickedBtn = null;
             }
             
-            if (open_ && window_ == null)
+            if (open_ && window_ == null && !secondClick)
             {
                 // Example: half size 21 gives an anchor of l=-18, r=17, b=-18, t=18 around pos_.
                 // The window anchors slightly inside the diamond.

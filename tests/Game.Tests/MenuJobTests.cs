@@ -354,7 +354,13 @@ namespace Game.Tests {
          Assert.Contains("text \"PING EQUIPPED\"", player.run("screen"));
          Assert.True(PlayerStats.Instance.isSelected(TowerType.BASIC_TOWER));
          player.run("click " + boost.Groups[1] + " " + boost.Groups[2]);
-         Assert.Contains("text \"OPTIMIZE EQUIPPED\"", player.run("screen"));
+         screen = player.run("screen");
+         Assert.Contains("text \"OPTIMIZE EQUIPPED\"", screen);
+         Assert.Contains("text \"Optimize\"", screen);
+         // A second click on the open slot closes its window.
+         player.run("click " + boost.Groups[1] + " " + boost.Groups[2]);
+         player.run("frames 60");
+         Assert.DoesNotContain("text \"Optimize\"", player.run("screen"));
          TestGame.ClickText(player, "OK");
          player.run("frames 60");
 
