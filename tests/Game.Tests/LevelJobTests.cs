@@ -206,7 +206,7 @@ namespace Game.Tests {
             TestGame.ClickText(player, "START");
             GameMgr.Instance.getSpawningMgr().createDelayedCreature(0f, new Vector2(73.33f, 160f), CreatureType.NORMAL, 1000f, 0f, 0);
             Creature creature = null;
-            bool hurt = false, affected = false, pushed = false;
+            bool hurt = false, affected = false, pushed = false, pulse = false;
             for(int f = 0; f < 240; ++f) {
                float x = creature == null ? 0f : creature.getPosition().x;
                player.run("frames 1");
@@ -214,7 +214,10 @@ namespace Game.Tests {
                hurt |= creature != null && (creature.isDead() || creature.hitObj_.getHp() < 1000f);
                affected |= creature != null && effects.ContainsKey(type) && creature.hitObj_.hasStatEffect(effects[type]);
                pushed |= creature != null && creature.getPosition().x < x - 1f;
+               // An instant shot's image shows where it lands.
+               pulse |= type == TowerType.STUN_TOWER && player.run("screen").Contains("graphic LockPulse");
             }
+            Assert.True(pulse || type != TowerType.STUN_TOWER, "no LockPulse shows");
             // Boosts speed up the towers around them.
             float boost = GameMgr.Instance.getStatMgr().getAreaStatSnapshot(new CollisionCircle(new Vector2(110f, 150f), 1f), Team.ALLY).getValue(StatType.ATK_SPD);
             bool acts = type == TowerType.BOOST_TOWER || type == TowerType.BERSERKER_TOWER ? boost > 1f
@@ -224,10 +227,8 @@ namespace Game.Tests {
          }
          // A creature of the wave that changes form just as its shield breaks frees that shield while its burst plays; the burst emits on.
          Func<int> particles = () => int.Parse(Regex.Match(player.run("screen"), "(\\d+) Particle").Groups[1].Value);
-         Creature changer;
-         while((changer = GameMgr.Instance.getSpawningMgr().getAllCreatures().FirstOrDefault(c => c.hitObj_.getMaxHp() != 1000f)) == null) {
-            player.run("frames 1");
-         }
+         SpawningMgr spawning = GameMgr.Instance.getSpawningMgr();
+         Creature changer = spawning.createCreature(spawning.getNextWaveInfoRefs(null)[0], CreatureType.CHANGE, 5000f, 0f, true);
          changer.shield();
          player.run("frames 1");
          changer.hitObj_.applyDmg(changer.hitObj_.getSp());
