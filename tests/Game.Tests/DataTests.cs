@@ -107,7 +107,7 @@ namespace Game.Tests {
       }
 
       [Fact]
-      public void EveryMapParsesWithABaseASpawnPointWavesAndRisingTrophyScores() {
+      public void EveryMapParsesWithABaseASpawnPointWavesRisingTrophyScoresAndACreatureRowThatFits() {
          GameData.Load();
          FieldInfo mapObjects = typeof(MapData).GetField("mapObjDatas_", BindingFlags.NonPublic | BindingFlags.Instance);
          foreach(string file in Directory.GetFiles(Path.Combine(Application.dataPath, "Resources", "Maps"), "*.txt")) {
@@ -118,6 +118,10 @@ namespace Game.Tests {
             Assert.NotEmpty(map.getCreatureTypes());
             Assert.InRange(map.getFirstTrophyScore(), 1, map.getSecondTrophyScore() - 1);
             Assert.InRange(map.getSecondTrophyScore(), 1, map.getThirdTrophyScore() - 1);
+            // The world map's info bar lays the map's kinds in one row centred on the screen: a minion's
+            // button 30 wide, a leader's 44, a boss's 58, each with a gap of 4.
+            int row = 34 * map.getMinionTypes().Count + 48 * map.getLeaderTypes().Count + 62 * map.getBossTypes().Count;
+            Assert.True(row <= 480, file + ": its creature row is " + row + " wide");
          }
       }
    }
