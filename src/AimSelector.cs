@@ -387,8 +387,8 @@ public class AimSelectorTouch : AimSelector {
 
 	protected override void onMousePressed() {
 		mousePos_ = InputMgr.Instance.getMousePosition();
-		pressedPos_ = mousePos_;
 		buildPos_ = SceneMgr.Instance.toViewportSpace(mousePos_, ViewportType.COMBAT_AREA);
+		pressedPos_ = buildPos_;
 		// Clamping keeps the build position inside the combat area, so updateOverlays always
 		// accepts it.
 		areaDims_.clampPos(ref buildPos_);
@@ -464,6 +464,9 @@ public class AimSelectorTouch : AimSelector {
 	}
 
 	public override void free() {
+
+		InputMgr.Instance.removeInputActionListener(InputAction.ESCAPE, InputState.PRESSED,  InputGroup.GAMEPLAY.flag_, onCancel);
+		InputMgr.Instance.removeInputActionListener(InputAction.RIGHT_MOUSE, InputState.PRESSED,  InputGroup.GAMEPLAY.flag_, onCancel);
 
 		onCancel();
 
