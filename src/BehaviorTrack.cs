@@ -92,7 +92,10 @@ namespace Game
             {
                 // Angle in degrees, measured from +x toward +y.
                 float angle = UMath.Atan2(dist_.y, dist_.x) * UMath.Rad2Deg;
-                sceneObj_.setOrientation(angle);
+                if (sceneObj_ != null)
+                {
+                    sceneObj_.setOrientation(angle);
+                }
                 proj_.setOrientation(angle);
             }
 
