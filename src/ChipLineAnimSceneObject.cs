@@ -76,6 +76,8 @@ namespace Game {
             this.totalLength_ = o.totalLength_;
             this.pulseCount_ = o.pulseCount_;
             this.pulseLength_ = o.pulseLength_;
+            this.startColor_ = o.startColor_;
+            this.endColor_ = o.endColor_;
             if (Util.EditorUtilWrapper.IN_GAME_MODE) {
                 // MeshFilter.mesh on the instantiated copy returns its own mesh, so rendering the
                 // clone leaves the original's mesh untouched.
