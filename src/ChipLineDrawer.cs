@@ -93,7 +93,9 @@ namespace Game {
                 }
             }
 
-            updateMesh();
+            if(mesh_ != null) {
+                updateMesh();
+            }
 
             return isFinished();
         }
