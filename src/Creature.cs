@@ -988,6 +988,11 @@ namespace Game
                 canFly_ = nextType.canFly_ || (!type_.canFly_ && canFly_);
                 canZombiefy_ = nextType.canZombify_ || (!type_.canZombify_ && canZombiefy_);
                 isImmune_ = nextType.isImmune_ || (!type_.isImmune_ && isImmune_);
+                hitObj_.setImmune(isImmune_);
+                if (!isImmune_)
+                {
+                    immunityDuration_ = 0f;
+                }
 
                 LimboMgr manager = GameMgr.Instance.getLimboMgr();
 

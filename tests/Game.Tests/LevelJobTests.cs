@@ -237,6 +237,15 @@ namespace Game.Tests {
          changer.change();
          player.run("frames 30");
          Assert.True(particles() > burst);
+         // A creature that changes from an immune form into a plain one is slowed again, and a leader's immunity ends in its time.
+         Creature immune = spawning.createCreature(new WaveInfo(1, CreatureType.NORMAL, 100f, 0f, 7f, 1000f), CreatureType.IMMUNE, 1000f, 0f, false);
+         immune.change();
+         immune.hitObj_.addStatEffect(new StatEffect(StatEffectType.SLOW, 2f, 0f, 0.5f,
+            GameMgr.Instance.getStatMgr().getAreaStatSnapshot(new CollisionCircle(immune.getPosition(), 1f), Team.ALLY)));
+         Assert.True(immune.hitObj_.hasStatEffect(StatEffectType.SLOW));
+         immune.immune(5f);
+         player.run("frames 400");
+         Assert.False(immune.isImmune());
       }
 
       [Fact]
