@@ -142,7 +142,7 @@ namespace Game
                     index -= MathUtil.Square(temptIndex);
 
                     // if less than 0, break out and get new type
-                    if (index <= 0)
+                    if (index < 0)
                     {
                         nextSelection = testedCreature;
                         break;
