@@ -146,6 +146,7 @@ public class DrainBeam : SceneObject, IFinishableObject, IFadableObject, IUpdate
         currTime_ = o.currTime_;
         lastEmit_ = o.lastEmit_;
         gameObj_ = GameObject.Instantiate( o.gameObj_ );
+        mesh_ = gameObj_.GetComponent<MeshFilter>().mesh;
         setGameObjRef( gameObj_ );
 
     }
