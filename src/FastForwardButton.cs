@@ -203,6 +203,13 @@ namespace Game
 		{
 			imgObj_.move(dist);
 
+			pos_ += dist;
+			btn_.moveTo(pos_);
+			if(ragdollObs_ != null)
+			{
+				ragdollObs_.moveTo(pos_);
+			}
+
 			interObj_.move(dist);
 			recastTimer_.move(dist);
 		}
