@@ -351,15 +351,14 @@ namespace Game
             }
             UnityEngine.Object.Destroy(gameObj_);
 
-            // Step to the next node before freeing the previous one, because removeFromList()
-            // unlinks the node the loop would otherwise follow.
+            // Step to the next node before freeing the previous one, because free() unlinks the
+            // node it frees.
             LightSource light = lightSourceLimbo_.next_;
             while (light != lightSourceLimbo_)
             {
                 light = light.next_;
 
                 light.prev_.free();
-                light.removeFromList();
             }
         }
     }
