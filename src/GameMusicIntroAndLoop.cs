@@ -57,7 +57,7 @@ namespace Game
         {
             onMusicFinished_ = onMusicFinished;
             id_ = SoundMgr.Instance.playMusic(intro_, loop_, false, 0.0f, false);
-            // The listener is removed only on ENDED; stopping early leaves it registered.
+            // The listener is removed on ENDED or when the music is stopped.
             SoundMgr.Instance.addMusicEventListener(onMusicEvent);
         }
 
@@ -66,16 +66,17 @@ namespace Game
         {
             if (type == MusicEventType.ENDED)
             {
-                // The callback runs before the listener is removed, so a chained playOnce call
-                // registers anew first.
-                onMusicFinished_();
+                // The listener is removed before the callback, so a chained playOnce call
+                // keeps the listener it adds.
                 SoundMgr.Instance.removeMusicEventListener(onMusicEvent);
+                onMusicFinished_();
             }
         }
 
         /** Updates the SoundMgr that the sound it should play is not this music. */
         internal override void stop()
         {
+            SoundMgr.Instance.removeMusicEventListener(onMusicEvent);
             SoundMgr.Instance.stopMusic(id_);
             id_ = null;
         }
