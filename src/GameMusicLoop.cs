@@ -63,7 +63,7 @@ namespace Game
         {
             onMusicFinished_ = onMusicFinished;
             id_ = SoundMgr.Instance.playMusic(music_, false, 0.0f, false);
-            // The listener is removed only on ENDED; stopping early leaves it registered.
+            // The listener is removed on ENDED or when the music is stopped.
             SoundMgr.Instance.addMusicEventListener(onMusicEvent);
         }
 
@@ -72,16 +72,17 @@ namespace Game
         {
             if (type == MusicEventType.ENDED)
             {
-                // The callback runs before the listener is removed, so a chained playOnce call
-                // adds a new listener before this one is dropped.
-                onMusicFinished_();
+                // The listener is removed before the callback, so a chained playOnce call
+                // keeps the listener it adds.
                 SoundMgr.Instance.removeMusicEventListener(onMusicEvent);
+                onMusicFinished_();
             }
         }
 
         /** Updates the SoundMgr that the sound it should play is not music_. */
         internal override void stop()
         {
+            SoundMgr.Instance.removeMusicEventListener(onMusicEvent);
             SoundMgr.Instance.stopMusic(id_);
             id_ = null;
         }
