@@ -17,9 +17,9 @@ namespace Game
 		private static List<Loadable> GetLoadableParams()
 		{
 			List<Loadable> lParams = new List<Loadable>();
-			lParams.Add(LoadableFloat.CreateInstance("MinSlow", 15.0f,
+			lParams.Add(LoadableFloat.CreateInstance("MinSlow", 0.15f,
 				LoadableUtil.SetVarByNameCallback<HitHandlerFrost, float>("minSlow_")));
-			lParams.Add(LoadableFloat.CreateInstance("MaxSlow", 45.0f,
+			lParams.Add(LoadableFloat.CreateInstance("MaxSlow", 0.45f,
 				LoadableUtil.SetVarByNameCallback<HitHandlerFrost, float>("maxSlow_")));
 			lParams.Add(LoadableFloat.CreateInstance("ScaleTime", 3.0f,
 				LoadableUtil.SetVarByNameCallback<HitHandlerFrost, float>("scaleTime_")));
