@@ -326,6 +326,9 @@ namespace Game {
 		public void applyTrueDmg(float dmg) {
 			if(currSp_ > 0f) {
 				currSp_ -= dmg;
+				if(currSp_ > maxSp_) {
+					currSp_ = maxSp_;
+				}
 				if(currSp_ > 0f) {
 					dmg = 0f;
 				} else {
@@ -336,6 +339,9 @@ namespace Game {
 			// Death handling runs only once, because hp is set to 0 and this check then fails.
 			if(currHp_ > 0f) {
 				currHp_ -= dmg;
+				if(currHp_ > maxHp_) {
+					currHp_ = maxHp_;
+				}
 				// The small threshold treats float residue as death.
 				if(currHp_ <= 0.000001f) {
 					currHp_ = 0f;
