@@ -127,9 +127,8 @@ namespace Game
 			
 			// right location
 			AABBox bounds = new Math.AABBox(content.getBounds());
-			// Bounds are widened 5000 units each side horizontally, so the background spans across
-			// the screen. Only the height is padded by BORDER.
-			bounds.reset(bounds.l_-5000, bounds.r_+5000, bounds.t_-WindowUtil.BORDER, bounds.b_+WindowUtil.BORDER);
+			// Bounds are padded by BORDER on each side, so the background frames the content.
+			bounds.reset(bounds.l_-WindowUtil.BORDER, bounds.r_+WindowUtil.BORDER, bounds.t_-WindowUtil.BORDER, bounds.b_+WindowUtil.BORDER);
 			VectorArt bg = new VectorArt(bounds.l_, bounds.r_, bounds.t_, bounds.b_, 
 				WindowUtil.BORDER_COLOR, WindowUtil.BORDER_LINE_WIDTH,  WindowUtil.BG_COLOR);
 			
