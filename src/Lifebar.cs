@@ -141,6 +141,9 @@ namespace Game {
             indices_ = o.indices_.Clone() as int[];
 
             gameObj_ = GameObjectUtil.CloneGameObjWithSharedMaterials(o.gameObj_);
+            if(gameObj_ != null) {
+                mesh_ = gameObj_.GetComponent<MeshFilter>().mesh;
+            }
             setGameObjRef(gameObj_);
         }
 
