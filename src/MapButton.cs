@@ -378,8 +378,12 @@ namespace Game
       }
       else
       {
-        if (clicked_ && mapInfoWnd_ == null)
+        if (clicked_)
         {
+          if (mapInfoWnd_ != null)
+          {
+            mapInfoWnd_.free();
+          }
           bounds = shape_.getBounds();
           bounds.scale(.65f);
           mapInfoWnd_ = new MapInfoWindow(bounds, worldMapRef_.displayDims_);
