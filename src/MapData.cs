@@ -139,7 +139,7 @@ public class MapData : ICloneable {
                     string angleStr = decalParamStrs[1];
                     string indexStr = decalParamStrs[2];
                     Vector2 position = Vector2Util.FromString(positionStr);
-                    float angle = float.Parse(angleStr);
+                    float angle = float.Parse(angleStr, System.Globalization.CultureInfo.InvariantCulture);
                     int index = int.Parse(indexStr);
                     decalPositions.Add(position);
                     decalAngles.Add(angle);
@@ -199,7 +199,7 @@ public class MapData : ICloneable {
             }
         }
 
-        if (!forPreview && waveInfoData != null) {
+        if (!forPreview && waveInfoData != "" && waveInfoData != null) {
             string[] waveInfoWithXmlEmbeddable = waveInfoData.Split(WAVE_INFO_SEPERATOR,
                                                                     StringSplitOptions.None);
             int lenWaveInfo = waveInfoWithXmlEmbeddable.Length;
