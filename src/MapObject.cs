@@ -225,6 +225,10 @@ namespace Game
             alpha -= elapsedTime / FADE_OUT_TIME;
           }
         }
+        if ( alpha < 0.0f )
+        {
+          alpha = 0.0f;
+        }
         hoverObj_.setAlpha( alpha );
       }
       // Hover must be reported again each frame, by the input callbacks or fakeHover, or the
