@@ -197,13 +197,18 @@ namespace Game
     }
 
     /// <summary>
-    /// Reads the rectangle back from the shape, so the saved text is the scaled and, for null
-    /// areas, eroded rectangle and still includes the board offset.
+    /// Reads the rectangle back from the shape, undoing the null-area erosion and the board offset,
+    /// so the saved text is the slightly scaled rectangle relative to the board centre.
     /// </summary>
     public override string getConfigData( MapObject mapObject )
     {
       // get bounds from the shape
       AABBox bounds = mapObject.shape_.getBounds();
+      if( mapObject.type_ == MapObjectType.NULL_AREA )
+      {
+        bounds.dialate( 1.5f );
+      }
+      bounds.move( -mapObject.gridRef_.getCenter() );
 
       string dataStr = bounds.ToString();
 
