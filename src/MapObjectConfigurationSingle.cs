@@ -157,6 +157,9 @@ namespace Game
         {
           NavGridCellObjectArea gridObj = (freeable as NavGridCellObjectArea);
           pos = gridObj.getPosition();
+          Vector2 fullBoardOffset = mapObject.gridRef_.getCenter();
+          pos.x -= fullBoardOffset.x;
+          pos.y -= fullBoardOffset.y;
           break;
         }
       }
