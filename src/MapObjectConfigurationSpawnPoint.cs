@@ -160,7 +160,7 @@ namespace Game
 				if ( freeable is NavGridCellObjectArea )
 				{
 					NavGridCellObjectArea navArea = freeable as NavGridCellObjectArea;
-					pos = navArea.getPosition();
+					pos = navArea.getPosition() - mapObject.gridRef_.getCenter();
 					break;
 				}
 			}
