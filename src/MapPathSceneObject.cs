@@ -110,6 +110,10 @@ namespace Game {
             vertPositions_.Clear();
             vertColors_.Clear();
 
+            if (!EditorUtilWrapper.IN_GAME_MODE) {
+                return;
+            }
+
             bool validStart = startRef_.isPlayable();
             bool validEnd = endRef_.isPlayable();
 
