@@ -166,6 +166,7 @@ namespace Game
 			float width = Mathf.Max( bgObj_.width_ - BG_PRE_BUFFER, textObj_.width_ + BG_POST_BUFFER );
 			VectorArt va = new VectorArt( new AABBox( -BG_PRE_BUFFER, width, -height_ * 0.5f, height_ * 0.5f ), BG_COLOR, 0, BG_COLOR );
 			bgObj_.setGraphic( va );
+			va.free();
 		}
 
 		public float getHeight()
