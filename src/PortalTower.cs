@@ -242,7 +242,7 @@ namespace Game
 
     public override bool collidesWithShape(CollisionShape shape)
     {
-      bool isColliding = statObj_.collidesWithShape(shape);
+      bool isColliding = statObj_ != null && statObj_.collidesWithShape(shape);
 
       return isColliding;
     }
