@@ -98,8 +98,8 @@ namespace Game
             titleGfx.free();
 
             titleGfx = new Text("SELECT YOUR TOWER PROGRAM ARSENAL", FontMgr.RECKENER, WindowUtil.SUBTITLE_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Center);
-            // Half the rendered height is used for layout spacing.
-            float subTitleHeight = titleGfx.height_ * 0.5f;
+            // The full rendered height is used for layout spacing.
+            float subTitleHeight = titleGfx.height_;
             pos.y += ((titleHeight * 0.5f) + (subTitleHeight * 0.5f));
             subTitle_ = new GraphicSceneObject(titleGfx, SceneType.WINDOWS, pos, ZGroup.OVERLAY);
             Scene.SceneMgr.Instance.addSceneObject(subTitle_);
