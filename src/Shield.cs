@@ -633,6 +633,9 @@ namespace Game {
                     RagdollMgr.Instance.applyForcePush(tempPos_, force, force);
                     // A new obstacle is built from shape_ even for square shields, which used the
                     // thickened box at creation.
+                    if(ragdollObject_ != null) {
+                        ragdollObject_.free();
+                    }
                     ragdollObject_ = RagdollMgr.Instance.createRagdollObstacle(shape_);
                 }
             }
@@ -645,10 +648,9 @@ namespace Game {
             if(active_) {
                 active_ = false;
 
+                // tempPos_ is used by both the particles and the push below.
+                tempPos_ = shieldObj_.getPosition();
                 if(hasParticles_) {
-                    // tempPos_ is set only when particles are made; otherwise the push below uses
-                    // the last stored tempPos_.
-                    tempPos_ = shieldObj_.getPosition();
                     Gfx.ParticleSystem hitParticles = new Gfx.ParticleSystem(hitParticleFx_);
                     GraphicSceneObject hitParticlesObj = new GraphicSceneObject(
                                                                 hitParticles,
