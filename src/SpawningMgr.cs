@@ -378,7 +378,7 @@ namespace Game
             for( int i = 0; i < numDelayedSpawns; ++i )
             {
                 SpawningInfo sp = delayedSpawns_[i];
-                if( sp.navLayer_ >= goalLayer )
+                if( sp.navLayer_ > goalLayer )
                 {
                     --sp.navLayer_;
                 }

@@ -122,6 +122,16 @@ namespace Game.Tests {
          // From the spawn points at x 73 creatures walk toward the base at x 380, and from the top one (y 100) along y 100.
          Assert.True(ACreatureSteps(Play(7, TowerType.PORTAL_TOWER), (a, b) => a.x < 150f && b.x > 300f, "100 160", "340 160"));
          Assert.True(ACreatureSteps(Play(7, TowerType.DECOY_TOWER), (a, b) => (b - new Vector2(120f, 60f)).magnitude < 20f, "120 260"));
+         // A creature waiting to rise for the decoy (as a zombie does) heads for the base once the decoy is sold.
+         Player player = Play(7, TowerType.DECOY_TOWER);
+         player.run("key E");
+         player.run("click 120 260");
+         TestGame.ClickText(player, "START");
+         GameMgr.Instance.getSpawningMgr().createDelayedCreature(1f, new Vector2(73.33f, 160f), CreatureType.NORMAL, 777f, 0f, 0);
+         player.run("click 120 260");
+         TestGame.ClickText(player, "SELL");
+         player.run("frames 120");
+         Assert.Contains(GameMgr.Instance.getSpawningMgr().getAllCreatures(), c => c.hitObj_.getMaxHp() == 777f);
       }
 
       [Fact]
