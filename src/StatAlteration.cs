@@ -71,16 +71,16 @@ namespace Game
          else if ( mod_.mod_ != StatModifier.DEFAULT_MOD &&
                    mod_.mul_ != StatModifier.DEFAULT_MUL )
          {
-            // These sign checks use the raw values against 0, not the defaults. Mixed signs fall
+            // These sign checks compare mod_ against 0 and mul_ against its default. Mixed signs fall
             // through to separate entries.
-            if ( mod_.mod_ > 0 && mod_.mul_ > 0 )
+            if ( mod_.mod_ > 0 && mod_.mul_ > StatModifier.DEFAULT_MUL )
             {
                descriptions.Add( new Description( DescriptionType.BUFF,
                                                   positiveMod.ToString() +
                                                   " and " + positiveMultiPercent.ToString() + "%" ) );
                return descriptions;
             }
-            else if ( mod_.mod_ < 0 && mod_.mul_ < 0 )
+            else if ( mod_.mod_ < 0 && mod_.mul_ < StatModifier.DEFAULT_MUL )
             {
                descriptions.Add( new Description( DescriptionType.DEBUFF,
                                                   negativeMod.ToString() +
@@ -90,7 +90,7 @@ namespace Game
          }
 
          // Each part that differs from its default adds its own entry, BUFF or DEBUFF by its raw
-         // sign, giving zero to two entries.
+         // sign (the multiplier by its side of the default), giving zero to two entries.
          if ( mod_.mod_ == StatModifier.DEFAULT_MOD )
          {
             // do nothing
@@ -110,7 +110,7 @@ namespace Game
          {
             // do nothing
          }
-         else if ( mod_.mul_ > 0 )
+         else if ( mod_.mul_ > StatModifier.DEFAULT_MUL )
          {
             descriptions.Add( new Description( DescriptionType.BUFF,
                                                positiveMultiPercent.ToString() + "%" ) );
