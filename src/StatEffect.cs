@@ -225,6 +225,8 @@ namespace Game
         public object Clone()
         {
             StatEffect o = new StatEffect(type_, duration_, effect_.mod_, effect_.mul_, snapshot_, onDeath_, onUpdate_, onExpire_);
+            o.baseFx_.mod_ = baseFx_.mod_;
+            o.baseFx_.mul_ = baseFx_.mul_;
 
             return o;
         }
