@@ -11,6 +11,8 @@ namespace Game
 	{
 		// static parameters
 		private StatAlterer statAlterer_;
+		// runtime state
+		private bool addedToStatMgr_ = false;
 
 		private StatEffectHandlerStatAlterer()
 		{
@@ -41,10 +43,11 @@ namespace Game
 			statAlterer_.moveTo(statObjPos);
 
 			// Added to the stat manager only once; later triggers only move it
-			if (!statAlterer_.inBroadphase())
+			if (!addedToStatMgr_)
 			{
 				StatMgr statMgr = GameMgr.Instance.getStatMgr();
 				statMgr.addStatAlterer(statAlterer_);
+				addedToStatMgr_ = true;
 			}
 		}
 
