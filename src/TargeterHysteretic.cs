@@ -82,6 +82,7 @@ namespace Game
             this.releaseArea_ = o.releaseArea_.Clone() as Collision.CollisionShape;
             this.target_ = o.target_;
             this.targetedTeams_ = o.targetedTeams_;
+            this.pos_ = o.pos_;
             if (this.target_ != null)
             {
                 this.target_.addDeathListener(this.onTargetDeath);
