@@ -58,6 +58,7 @@ namespace Game
             // is set on the next update.
             Vector2 pos = o.area_.getPosition();
             this.area_.moveTo(pos);
+            this.pos_ = pos;
             this.range_ = o.range_;
             this.target_ = o.target_;
             this.targetedTeams_ = o.targetedTeams_;
