@@ -151,6 +151,7 @@ public class TowerButton : UiButton
 
         SceneMgr.Instance.addSceneObject(btnObj_);
         SceneMgr.Instance.addSceneObject(typeObj_);
+        SceneMgr.Instance.addSceneObject(shortcutObj_);
 
         recastTimer_ = new TimerShape(INNER_BUTTON_POINTS, VectorUtil.ZERO,
                 UiButton.TIMER_BG, SceneType.OVERLAY, ZGroup.OVERLAY, 0);

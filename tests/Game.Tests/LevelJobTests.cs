@@ -41,6 +41,8 @@ namespace Game.Tests {
          Player player = Play(0);
          Game game = GameMgr.Instance.getGame();
          TowerMgr towers = GameMgr.Instance.getTowerMgr();
+         // Each tower button shows its key.
+         Assert.Contains("text \"E\" at", player.run("screen"));
          // A second click on the tower button, ESCAPE and the right button each close its builder.
          foreach(string close in new[] { "click 105 12", "key Escape", "key Mouse1" }) {
             player.run("click 105 12");
