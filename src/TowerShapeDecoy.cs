@@ -78,7 +78,7 @@ namespace Game {
 			
 			for (int i = 0; i < SHAPE_COUNT; i++) {
 				
-				float alpha = (1 - i / SHAPE_COUNT) * GFX_MAX_ALPHA;
+				float alpha = (1 - (float) i / SHAPE_COUNT) * GFX_MAX_ALPHA;
 				// The preview starts at PI/6, so the top shape sits at half the sway range.
 				float sinTime = (Mathf.PI / 6) + i * SHAPE_DELAY;
 				
@@ -225,7 +225,7 @@ namespace Game {
 			int SHAPE_OBJS_LENGTH = shapeObjs_.Count;
 			for (int i = 0; i < SHAPE_COUNT; i++) {
 
-				alpha = (1 - i / SHAPE_COUNT) * gfxAlpha;
+				alpha = (1 - (float) i / SHAPE_COUNT) * gfxAlpha;
 
 				GraphicSceneObject shape = shapeObjs_[i];
 				shape.setAlpha(alpha);
