@@ -95,8 +95,9 @@ namespace Game
       mineGfx.setAlpha(0.7f + firstPos.y / radius * 0.6f);
       mine.addGraphic(mineGfx);
 
-      // The cached graphic is shared through ExistingMines, so it is returned to full alpha before
-      // later users pick it up.
+      // The cached graphic is shared through ExistingMines, so it is returned to its place and full
+      // alpha before later users pick it up.
+      mineGfx.moveTo(Vector2Util.ZERO);
       mineGfx.setAlpha(1);
 
       return mine;
@@ -279,11 +280,11 @@ namespace Game
       // units.
       mineOffset_ = Vector2Util.RotateCopy(mineOffset_, currTime_ * 135);
       offset_ = pos_ + mineOffset_;
-      float posZIndex = pos_.y + offset_.y;
+      float posZIndex = offset_.y;
       posZIndex += MINE_OFFSET.y + sway;
       // Depth fade: markers higher on the ring are more opaque. With alpha_ = 1, the top gives
       // 1.3, capped to 1, and the bottom gives 0.1. There is no lower clamp.
-      float alpha = 0.7f + mineOffset_.y / radius_ * 0.6f * alpha_;
+      float alpha = 0.7f * alpha_ + mineOffset_.y / radius_ * 0.6f * alpha_;
       if (alpha > 1) alpha = 1;
       alpha *= alphaMult_;
       offset_.y += sway + MINE_OFFSET.y;
@@ -298,9 +299,9 @@ namespace Game
 
       mineOffset_ = Vector2Util.RotateCopy(mineOffset_, 120);
       offset_ = pos_ + mineOffset_;
-      posZIndex = pos_.y + offset_.y;
+      posZIndex = offset_.y;
       posZIndex += MINE_OFFSET.y + sway;
-      alpha = 0.7f + mineOffset_.y / radius_ * 0.6f * alpha_;
+      alpha = 0.7f * alpha_ + mineOffset_.y / radius_ * 0.6f * alpha_;
       if (alpha > 1) alpha = 1;
       alpha *= alphaMult_;
       offset_.y += sway + MINE_OFFSET.y;
@@ -312,9 +313,9 @@ namespace Game
 
       mineOffset_ = Vector2Util.RotateCopy(mineOffset_, 120);
       offset_ = pos_ + mineOffset_;
-      posZIndex = pos_.y + offset_.y;
+      posZIndex = offset_.y;
       posZIndex += MINE_OFFSET.y + sway;
-      alpha = 0.7f + mineOffset_.y / radius_ * 0.6f * alpha_;
+      alpha = 0.7f * alpha_ + mineOffset_.y / radius_ * 0.6f * alpha_;
       if (alpha > 1) alpha = 1;
       alpha *= alphaMult_;
       offset_.y += sway + MINE_OFFSET.y;
