@@ -308,7 +308,7 @@ namespace Game
       secondSysGfx.moveTo(posShift);
 
       Graphic portalGfx = new Graphic(firstCircleGfx, firstSysGfx, 
-                                      secondCircleGfx);
+                                      secondCircleGfx, secondSysGfx);
       firstCircleGfx.free();
       firstSysGfx.free();
       secondCircleGfx.free();

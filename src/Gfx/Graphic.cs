@@ -34,6 +34,8 @@ namespace Gfx {
 
       public Graphic(Graphic a, Graphic b, Graphic c) : this(new Graphic[] { a, b, c }) {}
 
+      public Graphic(Graphic a, Graphic b, Graphic c, Graphic d) : this(new Graphic[] { a, b, c, d }) {}
+
       public Graphic(List<Graphic> parts) : this(parts.ToArray()) {}
 
       public Graphic(Graphic[] parts) : this() {
