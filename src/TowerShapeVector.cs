@@ -86,6 +86,7 @@ namespace Game
             shadowObj_ = new GraphicSceneObject (shadow, sType, pos_, ZGroup.TOWERS_SHADOW, pos.y);
             
             SceneMgr.Instance.addSceneObject(shapeObj_);
+            SceneMgr.Instance.addSceneObject(shadowObj_);
             shape.free();
             shadow.free();
             
