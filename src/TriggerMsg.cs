@@ -84,9 +84,10 @@ namespace Game
         }
 
         public override void free() {
-            // The id is dropped without clearing the UI message, so a visible message is left on
-            // screen.
+            // A visible message is cleared from the UI before the id is dropped.
             if (uiId_ != null) {
+                UiMgr uiMgr = GameMgr.Instance.getUiMgr();
+                uiMgr.clearInfo(uiId_);
                 uiId_ = null;
             }
 
