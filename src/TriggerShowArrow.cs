@@ -216,6 +216,15 @@ namespace Game
             game.removeEventListener(hide_.getTypes(), onHide);
             game.removeEventListener(show_.getTypes(), onShow);
 
+            arrowIds_.AddRange(new List<UiId>(arrowMap_.Values));
+            arrowMap_.Clear();
+            for (int i = 0, listSize = energies_.Count; i < listSize; ++i) {
+                Energy energy = energies_[i];
+                energy.removeArrivedListener(onEnergyArrived);
+                energy.removeConsumedListener(onEnergyConsumed);
+            }
+            energies_.Clear();
+
             UiMgr uiMgr = GameMgr.Instance.getUiMgr();
             for (int i = 0, listSize = arrowIds_.Count; i < listSize; ++i) {
                 UiId uid = arrowIds_[i];
