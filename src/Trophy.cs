@@ -565,7 +565,11 @@ namespace Game
                 // Without a fade-in, the coloured star appears at once and a particle burst plays
                 // at the trophy. With a fade-in, update() raises the alpha instead and no burst is
                 // made.
-                if (!fadeIn)
+                if (!acquired_)
+                {
+                    trophyObj_.setAlpha(0.0f);
+                }
+                else if (!fadeIn)
                 {
                     trophyObj_.setAlpha(1.0f);
 
