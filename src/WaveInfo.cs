@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 using Game;
 using Util;
@@ -239,10 +240,10 @@ namespace Game
             uint qty = (qtyAttribute != null)? uint.Parse(qtyAttribute.Value) : 10;
             CreatureType type = (creatureTypeAttribute != null)? 
                 Util.CustomEnum<CreatureType>.Parse(creatureTypeAttribute.Value) : CreatureType.NORMAL;
-            float hp = (hpAttribute != null)? float.Parse(hpAttribute.Value) : 10.0f;
-            float def = (defAttribute != null)? float.Parse(defAttribute.Value) : 0.0f;
-            float spawnTime = (spawnTimeAttribute != null)? float.Parse(spawnTimeAttribute.Value) : 7.0f;
-            float startTime = (startTimeAttribute != null)? float.Parse(startTimeAttribute.Value) : 0.0f;
+            float hp = (hpAttribute != null)? float.Parse(hpAttribute.Value, CultureInfo.InvariantCulture) : 10.0f;
+            float def = (defAttribute != null)? float.Parse(defAttribute.Value, CultureInfo.InvariantCulture) : 0.0f;
+            float spawnTime = (spawnTimeAttribute != null)? float.Parse(spawnTimeAttribute.Value, CultureInfo.InvariantCulture) : 7.0f;
+            float startTime = (startTimeAttribute != null)? float.Parse(startTimeAttribute.Value, CultureInfo.InvariantCulture) : 0.0f;
             
             // return
             return new WaveInfo(qty, type, hp, def, spawnTime, startTime);
