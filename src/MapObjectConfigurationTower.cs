@@ -83,7 +83,7 @@ namespace Game
 				if( freeable is NavGridCellObjectArea )
 				{
 					NavGridCellObjectArea area = freeable as NavGridCellObjectArea;
-					targetCenter = area.getPosition();
+					targetCenter = area.getPosition() - mapObject.gridRef_.getCenter();
 					break;
 				}
 			}
