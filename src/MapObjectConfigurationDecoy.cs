@@ -119,7 +119,7 @@ namespace Game
         if( freeable is NavGridGoalObject )
         {
           NavGridGoalObject gridObj = (freeable as NavGridGoalObject);
-          loc = gridObj.getPosition();
+          loc = gridObj.getPosition() - mapObject.gridRef_.getCenter();
           break;
         }
       }
