@@ -142,8 +142,8 @@ namespace Game
         if( freeable is NavGridTeleportLink )
         {
           NavGridTeleportLink gridObj = (freeable as NavGridTeleportLink);
-          first = gridObj.getFirstPos();
-          second = gridObj.getSecondPos();
+          first = gridObj.getFirstPos() - mapObject.gridRef_.getCenter();
+          second = gridObj.getSecondPos() - mapObject.gridRef_.getCenter();
           break;
         }
       }
