@@ -53,6 +53,7 @@ namespace Game
             this.area_ = o.area_.Clone() as Collision.CollisionShape;
             this.target_ = o.target_;
             this.targetedTeams_ = o.targetedTeams_;
+            this.pos_ = o.pos_;
             if (this.target_ != null)
             {
                 // The copy registers its own listener, so its target_ is cleared on death
