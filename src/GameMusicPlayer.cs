@@ -223,7 +223,7 @@ namespace Game
                     randInt -= MathUtil.Square(index);
 
                     // if int value is up, get the next selection and break
-                    if (randInt <= 0)
+                    if (randInt < 0)
                     {
                         nextSelection = tempMusic;
                         break;
