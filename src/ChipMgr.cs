@@ -170,13 +170,15 @@ namespace Game
         internal void startChipLineDrawer(ChipLine chipLine, float elapsedTime) {
             ChipLineDrawer startDrawer = new ChipLineDrawer(chipLine);
             chipDrawers_.Add(startDrawer);
-            startDrawer.gameObj_.transform.parent = gameObj_.transform;
-            startDrawer.gameObj_.layer = gameObj_.layer;
-            Vector3 drawerPos = startDrawer.gameObj_.transform.localPosition;
-            // The depth offset grows with the number of children but stays below 0.001: 1 child
-            // gives 0.0005 and 3 children give 0.00075.
-            drawerPos.z = gameObj_.transform.childCount / (gameObj_.transform.childCount + 1.0f) * 0.001f;
-            startDrawer.gameObj_.transform.localPosition = drawerPos;
+            if (EditorUtilWrapper.IN_GAME_MODE) {
+                startDrawer.gameObj_.transform.parent = gameObj_.transform;
+                startDrawer.gameObj_.layer = gameObj_.layer;
+                Vector3 drawerPos = startDrawer.gameObj_.transform.localPosition;
+                // The depth offset grows with the number of children but stays below 0.001: 1 child
+                // gives 0.0005 and 3 children give 0.00075.
+                drawerPos.z = gameObj_.transform.childCount / (gameObj_.transform.childCount + 1.0f) * 0.001f;
+                startDrawer.gameObj_.transform.localPosition = drawerPos;
+            }
             // Advances the new drawer by the elapsed time at once, so it starts in step with the
             // frame that spawned it.
             startDrawer.update(elapsedTime);
