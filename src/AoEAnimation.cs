@@ -100,11 +100,11 @@ namespace Game
         {
             // Alpha curve: it rises from 0 to full at the halfway point, then falls to 0.75 and
             // ends at 0.
-            Vector2 english = new Vector2(0.25f, 0.50f);
-            Vector2 health = new Vector2(0.50f, 1.0f);
-            Vector2 life = new Vector2(0.75f, 0.75f);
-            Vector2 exam = new Vector2(1.0f, 0.0f);
-            return new CustomTweener(Vector2Util.ZERO, english, health, life, exam);
+            Vector2 p1 = new Vector2(0.25f, 0.50f);
+            Vector2 p2 = new Vector2(0.50f, 1.0f);
+            Vector2 p3 = new Vector2(0.75f, 0.75f);
+            Vector2 p4 = new Vector2(1.0f, 0.0f);
+            return new CustomTweener(Vector2Util.ZERO, p1, p2, p3, p4);
         }
         #endregion Private Methods
     }

@@ -121,7 +121,7 @@ namespace Game {
             updateVerts();
             int numVerts = vertPositions_.Count;
             Vector2[] vertPositions_arr = vertPositions_.ToArray();
-            Vector3[] vertvecterts = PolygonUtil.To3D(vertPositions_arr);
+            Vector3[] verts3D = PolygonUtil.To3D(vertPositions_arr);
             Color32[] vertColorsArr = vertColors_.ToArray();
             // Vertices come as left/right pairs, and every group of four (two pairs) makes one
             // quad of two triangles. updateVerts always emits 2 + 4k + 2 vertices, so the count
@@ -139,7 +139,7 @@ namespace Game {
             // Clearing before assigning stops the new vertex array from being checked against the
             // old, possibly larger, triangle indices.
             mesh_.Clear();
-            mesh_.vertices = vertvecterts;
+            mesh_.vertices = verts3D;
             mesh_.triangles = indices;
             mesh_.uv = vertPositions_arr;
             mesh_.colors32 = vertColorsArr;

@@ -74,15 +74,13 @@ namespace Game
 	
 			for(int i = 0; i < numHit; ++i) {
 				HittableObject hitTgt = this.hitTgts_[i];
-				// Despite the name, this is the target's position, and the graphic is placed
-				// there.
-				Vector2 pSize = hitTgt.getPosition();
+				Vector2 tgtPos = hitTgt.getPosition();
 	
 				GraphicSceneObject graphicSceneObj;
 				int match = this.lastTgts_.IndexOf(hitTgt);
 	
 				if(match < 0) {
-					graphicSceneObj = new GraphicSceneObject(this.gfx_, SceneType.COMBAT, pSize, Scene.ZGroup.PARTICLES, pSize.y);
+					graphicSceneObj = new GraphicSceneObject(this.gfx_, SceneType.COMBAT, tgtPos, Scene.ZGroup.PARTICLES, tgtPos.y);
 					SceneMgr.Instance.addSceneObject(graphicSceneObj);
 				}
 				else {
@@ -93,12 +91,12 @@ namespace Game
 					// into this index.
 					graphicSceneObj = this.gfxObjs_[match];
 					NavPathUtil.RemoveAtWithLastSwap(this.gfxObjs_, match);
-					graphicSceneObj.moveTo(pSize);
+					graphicSceneObj.moveTo(tgtPos);
 				}
 	
 				// Points the graphic along the line from the shooter to the target.
-				Vector2 bias = pSize - pos;
-				float rad = Vector2Util.GetOrientationRad(bias);
+				Vector2 toTarget = tgtPos - pos;
+				float rad = Vector2Util.GetOrientationRad(toTarget);
 				graphicSceneObj.setOrientation(rad);
 				this.nextObjs_.Add(graphicSceneObj);
 			}

@@ -179,16 +179,16 @@ namespace Game
 
             // The diamond's corners in screen space, shared by the chip outline and the selection
             // outline.
-            List<Vector2> py_points = new List<Vector2>(8);
+            List<Vector2> points = new List<Vector2>(8);
             foreach (Vector2 point in BUTTON_POINTS)
             {
-                py_points.Add(point + pos_);
+                points.Add(point + pos_);
             }
 
-            chipObj_ = ChipMgr.Instance.createChipObject(py_points, 8f, 1f, towerType.color_,
+            chipObj_ = ChipMgr.Instance.createChipObject(points, 8f, 1f, towerType.color_,
                 2.5f, CHIP_LINE_SEG_LENGTH, -1f, false);
 
-            selectObj_ = new ChipLineAnimSceneObject(py_points, 4, 0f, towerType.color_,
+            selectObj_ = new ChipLineAnimSceneObject(points, 4, 0f, towerType.color_,
                 SceneType.WINDOWS, ZGroup.DEFAULT, 1);
             SceneMgr.Instance.addSceneObject(selectObj_);
             selectObj_.setVisible(!locked && selected_);

@@ -98,10 +98,10 @@ namespace Game {
     
     public float getValue(StatType type, float baseValue) {
       StatModifier statMod = stats_.statMods_[type.val_];
-      float skill = statMod.mul_;
+      float mul = statMod.mul_;
       // The additive part applies before the multiplier: base 10, mod_ 5, mul_ 1.5 gives (10 + 5)
       // * 1.5 = 22.5.
-      float statValue = (baseValue + statMod.mod_) * skill;
+      float statValue = (baseValue + statMod.mod_) * mul;
       return statValue;
     }
     

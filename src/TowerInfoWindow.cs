@@ -369,7 +369,7 @@ namespace Game {
             AABBox anchorBounds = tower.getAnchorBounds();
             // The extra button comes from the tower's current level config and may be null.
             TowerConfiguration config = tower.type_.configs_[tower.lvl_];
-            Button ptfuBtn = config.getExtraInfoWndBtn(tower, BUTTON_BOUNDS);
+            Button extraBtn = config.getExtraInfoWndBtn(tower, BUTTON_BOUNDS);
 
             //Create footer at bottom of window
             Button sellBtn = null;
@@ -419,11 +419,11 @@ namespace Game {
             if (sellBtn != null) {
                 buttonWidth += sellBtn.width_;
             }
-            if (ptfuBtn != null) {
+            if (extraBtn != null) {
                 if (buttonWidth > 0) {
                     buttonWidth += WindowUtil.BTN_SPACER;
                 }
-                buttonWidth += ptfuBtn.width_;
+                buttonWidth += extraBtn.width_;
             }
             if (upgradeBtn != null) {
                 if (buttonWidth > 0) {
@@ -438,14 +438,14 @@ namespace Game {
             float windowHeight = descriptionBounds.height_;
 
             //Reserve spacer for buttons
-            if (sellBtn != null || ptfuBtn != null || upgradeBtn != null) {
+            if (sellBtn != null || extraBtn != null || upgradeBtn != null) {
                 windowHeight += WindowUtil.BTN_SPACER;
                 // Only one row of height is reserved, taken from the first present button, since
                 // all buttons sit on one row.
                 if (sellBtn != null) {
                     windowHeight += sellBtn.height_;
-                } else if (ptfuBtn != null) {
-                    windowHeight += ptfuBtn.height_;
+                } else if (extraBtn != null) {
+                    windowHeight += extraBtn.height_;
                 } else {
                     windowHeight += upgradeBtn.height_;
                 }
@@ -499,7 +499,7 @@ namespace Game {
                 w.btns_.Add(upgradeBtn);
             }
 
-            if (ptfuBtn != null) {
+            if (extraBtn != null) {
                 // The extra button takes whichever side is free, or the centre when both or
                 // neither are present.
                 if (sellBtn != null && upgradeBtn == null) {
@@ -509,10 +509,10 @@ namespace Game {
                 } else {
                     bPos.x = windowBounds.center_.x;
                 }
-                bPos.y = windowBounds.b_ - ptfuBtn.height_ / 2 - WindowUtil.BORDER - 1;
-                ptfuBtn.moveTo(bPos);
-                ptfuBtn.setZGroup(ZGroup.OVERLAY);
-                w.btns_.Add(ptfuBtn);
+                bPos.y = windowBounds.b_ - extraBtn.height_ / 2 - WindowUtil.BORDER - 1;
+                extraBtn.moveTo(bPos);
+                extraBtn.setZGroup(ZGroup.OVERLAY);
+                w.btns_.Add(extraBtn);
             }
 
             // Buttons are added to btns_ only after they are placed, so this loop hides all of

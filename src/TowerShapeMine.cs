@@ -137,14 +137,14 @@ namespace Game
         ExistingShadows.Add(key, shadowGfx);
       }
       
-      float balance = 0;
+      float swayOffset = 0;
       mineOffset_.x = radius_;
       mineOffset_.y = 0;
       mineOffset_ = Vector2Util.RotateCopy(mineOffset_, 0);
       offset_.x = mineOffset_.x;
       offset_.y = mineOffset_.y;
       float posZIndex = pos_.y + offset_.y;
-      posZIndex += MINE_OFFSET.y + balance;
+      posZIndex += MINE_OFFSET.y + swayOffset;
 
       GraphicSceneObject mine = new GraphicSceneObject(mineGfx, SceneType.COMBAT,
         pos_, zGroup_, posZIndex);
@@ -154,7 +154,7 @@ namespace Game
 
       // The marker is lifted by MINE_OFFSET after its z index was computed, so the lift does not
       // change draw order.
-      offset_.y += MINE_OFFSET.y + balance;
+      offset_.y += MINE_OFFSET.y + swayOffset;
       mine.move(offset_);
 
       mineObjs_.Add(mine);
@@ -164,12 +164,12 @@ namespace Game
       offset_.x = mineOffset_.x;
       offset_.y = mineOffset_.y;
       posZIndex = pos_.y + offset_.y;
-      posZIndex += MINE_OFFSET.y + balance;
+      posZIndex += MINE_OFFSET.y + swayOffset;
 
       mine = new GraphicSceneObject(mineGfx, SceneType.COMBAT,
         pos_, zGroup_, posZIndex);
 
-      offset_.y += MINE_OFFSET.y + balance;
+      offset_.y += MINE_OFFSET.y + swayOffset;
       mine.move(offset_);
 
       mineObjs_.Add(mine);
@@ -178,19 +178,19 @@ namespace Game
       offset_.x = mineOffset_.x;
       offset_.y = mineOffset_.y;
       posZIndex = pos_.y + offset_.y;
-      posZIndex += MINE_OFFSET.y + balance;
+      posZIndex += MINE_OFFSET.y + swayOffset;
 
       mine = new GraphicSceneObject(mineGfx, SceneType.COMBAT,
         pos_, zGroup_, posZIndex);
 
-      offset_.y += MINE_OFFSET.y + balance;
+      offset_.y += MINE_OFFSET.y + swayOffset;
       mine.move(offset_);
 
       mineObjs_.Add(mine);
 
-      int features = mineObjs_.Count;
+      int count = mineObjs_.Count;
 
-      for (int i = 0; i < features; ++i)
+      for (int i = 0; i < count; ++i)
       {
         mine = mineObjs_[i];
         // Objects start invisible. The setAlpha(1f) call at the end sets their real values, and it
@@ -199,9 +199,9 @@ namespace Game
         SceneMgr.Instance.addSceneObject(mine);
       }
 
-      features = shadowObjs_.Count;
+      count = shadowObjs_.Count;
 
-      for (int i = 0; i < features; ++i)
+      for (int i = 0; i < count; ++i)
       {
         shadow = shadowObjs_[i];
         shadow.setAlpha(0);
@@ -219,9 +219,9 @@ namespace Game
     /// </summary>
     public TowerShapeMine(TowerShapeMine o)
     {
-      var features = o.mineObjs_.Count;
+      var count = o.mineObjs_.Count;
 
-      for (int i = 0; i < features; ++i)
+      for (int i = 0; i < count; ++i)
       {
         GraphicSceneObject obj = o.mineObjs_[i];
         obj = obj.Clone() as GraphicSceneObject;
@@ -229,9 +229,9 @@ namespace Game
         mineObjs_.Add(obj);
       }
 
-      features = o.shadowObjs_.Count;
+      count = o.shadowObjs_.Count;
 
-      for (int i = 0; i < features; ++i)
+      for (int i = 0; i < count; ++i)
       {
         GraphicSceneObject obj = o.shadowObjs_[i];
         obj = obj.Clone() as GraphicSceneObject;
@@ -348,9 +348,9 @@ namespace Game
 
       float posZIndex;
 
-      var features = mineObjs_.Count;
+      var count = mineObjs_.Count;
 
-      for (int i = 0; i < features; ++i)
+      for (int i = 0; i < count; ++i)
       {
         GraphicSceneObject mine = mineObjs_[i];
         // The z index is the object's y after the move, taken as current y plus dist.y.
@@ -360,9 +360,9 @@ namespace Game
         mine.move(dist);
       }
 
-      features = shadowObjs_.Count;
+      count = shadowObjs_.Count;
 
-      for (int i = 0; i < features; ++i)
+      for (int i = 0; i < count; ++i)
       {
         GraphicSceneObject shadow = shadowObjs_[i];
         offset_ = shadow.getPosition();
@@ -389,9 +389,9 @@ namespace Game
       alpha_ = Mathf.Clamp01(alpha);
       float alpha2 = alpha_ * 0.65f;
 
-      var features = shadowObjs_.Count;
+      var count = shadowObjs_.Count;
 
-      for (int i = 0; i < features; ++i)
+      for (int i = 0; i < count; ++i)
       {
         shadowObjs_[i].setAlpha(alpha2);
       }

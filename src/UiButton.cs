@@ -168,16 +168,16 @@ namespace Game
         /* STATIC FUNCTIONS */
         private static Vector2 CalculateFxOffset()
         {
-            Text to = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
+            Text label = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
             Text none = new Text(" NONE", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
-            Text on = new Text(" LOW", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
-            Text off = new Text(" MID", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
-            Text instant = new Text(" HIGH", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
+            Text low = new Text(" LOW", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
+            Text mid = new Text(" MID", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
+            Text high = new Text(" HIGH", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
 
-            float space = to.width_ - (none.width_ + on.width_ + off.width_ + instant.width_) / 4.0f;
-            Vector2 dx = new Vector2(space * 0.5f, 1.5f);
+            float space = label.width_ - (none.width_ + low.width_ + mid.width_ + high.width_) / 4.0f;
+            Vector2 offset = new Vector2(space * 0.5f, 1.5f);
 
-            return dx;
+            return offset;
         }
 
         /// <summary>
@@ -318,13 +318,13 @@ namespace Game
                 FX_OFFSET = CalculateFxOffset();
             }
 
-            Text to = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
-            Text none = new Text(" OFF", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
+            Text label = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
+            Text value = new Text(" OFF", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
 
-            to.move(FX_OFFSET);
-            none.move(FX_OFFSET);
+            label.move(FX_OFFSET);
+            value.move(FX_OFFSET);
 
-            return new Graphic(to, none);
+            return new Graphic(label, value);
         }
         public static Graphic GetFxLowGfx()
         {
@@ -333,13 +333,13 @@ namespace Game
                 FX_OFFSET = CalculateFxOffset();
             }
 
-            Text to = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
-            Text on = new Text(" LOW", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
+            Text label = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
+            Text value = new Text(" LOW", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
 
-            to.move(FX_OFFSET);
-            on.move(FX_OFFSET);
+            label.move(FX_OFFSET);
+            value.move(FX_OFFSET);
 
-            return new Graphic(to, on);
+            return new Graphic(label, value);
         }
         public static Graphic GetFxMidGfx()
         {
@@ -348,13 +348,13 @@ namespace Game
                 FX_OFFSET = CalculateFxOffset();
             }
 
-            Text to = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
-            Text on = new Text(" MID", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
+            Text label = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
+            Text value = new Text(" MID", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
 
-            to.move(FX_OFFSET);
-            on.move(FX_OFFSET);
+            label.move(FX_OFFSET);
+            value.move(FX_OFFSET);
 
-            return new Graphic(to, on);
+            return new Graphic(label, value);
         }
         public static Graphic GetFxHighGfx()
         {
@@ -363,13 +363,13 @@ namespace Game
                 FX_OFFSET = CalculateFxOffset();
             }
 
-            Text to = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
-            Text on = new Text(" HIGH", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
+            Text label = new Text("PARTICLES :", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Right);
+            Text value = new Text(" HIGH", FontMgr.RECKENER, FX_FONT_SIZE, Base.SHIELD_GREEN, TextAlignment.Left);
 
-            to.move(FX_OFFSET);
-            on.move(FX_OFFSET);
+            label.move(FX_OFFSET);
+            value.move(FX_OFFSET);
 
-            return new Graphic(to, on);
+            return new Graphic(label, value);
         }
 
         /// <summary>
