@@ -53,7 +53,7 @@ namespace Game {
       CollisionShape aoeShape = projFactory_.getProjectileShape();
       // The factory's shape is moved and scaled below; this copy lets the factory's unscaled shape
       // be put back after the shooter is made.
-      CollisionShape oldShape = aoeShape.Clone() as CollisionShape;
+      CollisionShape oldShape = aoeShape.Clone();
       aoeShape.moveTo(pos);
       aoeShape.setScale(rng);
 

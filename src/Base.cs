@@ -107,7 +107,7 @@ namespace Game
 
       // Each base gets its own clone of the shared static shape, so that moving it does not move
       // BaseShape.
-      shape_ = BaseShape.Clone() as CollisionShape;
+      shape_ = BaseShape.Clone();
       shape_.moveTo(pos_);
 
       ragdollObs_ = RagdollMgr.Instance.createRagdollObstacle(BaseShape);
@@ -804,7 +804,7 @@ namespace Game
 
     public static CollisionShape GetBaseShape()
     {
-      CollisionShape result = BaseShape.Clone() as CollisionShape;
+      CollisionShape result = BaseShape.Clone();
       return result;
     }
 

@@ -81,7 +81,7 @@ namespace Game {
             if (Util.EditorUtilWrapper.IN_GAME_MODE) {
                 // MeshFilter.mesh on the instantiated copy returns its own mesh, so rendering the
                 // clone leaves the original's mesh untouched.
-                gameObj_ = ((UnityEngine.GameObject)(UnityEngine.Object.Instantiate(o.gameObj_)));
+                gameObj_ = UnityEngine.Object.Instantiate(o.gameObj_);
                 UnityEngine.MeshFilter meshFilter = gameObj_.GetComponent<MeshFilter>();
                 mesh_ = meshFilter.mesh;
                 setGameObjRef(gameObj_);

@@ -34,7 +34,7 @@ namespace Game {
         /// </summary>
         public CombatProjectileFactory(CollisionShape projShape, Behavior behavior, List<HitHandler> onHitHandlers, List<DeathHandler> onDeathHandlers) {
 
-            shape_ = (CollisionShape)projShape.Clone();
+            shape_ = projShape.Clone();
             behavior_ = (Behavior)behavior.Clone();
             hitHandlers_ = new List<HitHandler>();
             deathHandlers_ = new List<DeathHandler>();
@@ -117,11 +117,11 @@ namespace Game {
         }
 
         public CollisionShape getProjectileShape() {
-            CollisionShape result = (CollisionShape)shape_.Clone();
+            CollisionShape result = shape_.Clone();
             return result;
         }
         public void setProjectileShape(CollisionShape shape) {
-            shape_ = (CollisionShape)shape.Clone();
+            shape_ = shape.Clone();
         }
 
         public float getHandlerScale() {

@@ -53,11 +53,11 @@ namespace Game {
     /// </summary>
     public DoodadType(string name) : base(name) {}
     public DoodadType(string name, CollisionShape shape) : base(name) {
-      shape_ = shape.Clone() as CollisionShape;
+      shape_ = shape.Clone();
     }
 
     public DoodadType(string name, CollisionShape shape, List<Graphic> gfxs) : base(name) {
-      shape_ = shape.Clone() as CollisionShape;
+      shape_ = shape.Clone();
       gfxs_ = gfxs.Clone() as List<Graphic>;
     }
 
@@ -76,7 +76,7 @@ namespace Game {
     /// Returns a clone, leaving shape_ unmoved by callers.
     /// </summary>
     public CollisionShape getShape() {
-      CollisionShape shape = shape_.Clone() as CollisionShape;
+      CollisionShape shape = shape_.Clone();
       return (shape);
     }
 

@@ -229,7 +229,7 @@ namespace Game
 		
 		override public int getZIndex()
 		{
-			int zIndex = (int)imgObj_.getZIndex();
+			int zIndex = imgObj_.getZIndex();
 			return zIndex;
 		}
 

@@ -110,7 +110,7 @@ namespace Game
       Color shootColor = towerType.getColor();
       Gfx.VectorArt shootGfx = new Gfx.VectorArt(SHOOTER_DIMS, ColorUtil.CLEAR, 0.0f, shootColor);
 
-      ContinuousTargetShooter shoot = new ContinuousTargetShooter(targeter, pos, projFactory_, delay_, (Gfx.Graphic)shootGfx, 0, TowerMgr.GetTowerShootDrainSnd());
+      ContinuousTargetShooter shoot = new ContinuousTargetShooter(targeter, pos, projFactory_, delay_, shootGfx, 0, TowerMgr.GetTowerShootDrainSnd());
       shootGfx.free();
 
       addTowerTargeter(tower, targeter);

@@ -122,10 +122,10 @@ namespace Game {
             BTN_HALF_WIDTH = BTN_WIDTH / 2;
             BTN_HALF_HEIGHT = BTN_HEIGHT / 2;
             BUTTON_POINTS = ListUtil.Create(
-                Vector2Util.NEG_UNIT_X * (float)BTN_HALF_WIDTH,
-                Vector2Util.UNIT_Y * (float)BTN_HALF_HEIGHT,
-                Vector2Util.UNIT_X * (float)BTN_HALF_WIDTH,
-                Vector2Util.NEG_UNIT_Y * (float)BTN_HALF_HEIGHT);
+                Vector2Util.NEG_UNIT_X * BTN_HALF_WIDTH,
+                Vector2Util.UNIT_Y * BTN_HALF_HEIGHT,
+                Vector2Util.UNIT_X * BTN_HALF_WIDTH,
+                Vector2Util.NEG_UNIT_Y * BTN_HALF_HEIGHT);
             BUTTON_SHAPE = new CollisionPoly(BUTTON_POINTS);
         }
     }

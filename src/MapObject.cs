@@ -246,7 +246,7 @@ namespace Game
 
     public CollisionShape getCollisionShape()
     {
-      CollisionShape copy = shape_.Clone() as CollisionShape;
+      CollisionShape copy = shape_.Clone();
       return copy;
     }
 

@@ -40,7 +40,7 @@ namespace Game
 		
 		private static void SetSpawnPointGraphic( System.Object target, Graphic val )
 		{
-			SpawnPointGraphic = val as Graphic;
+			SpawnPointGraphic = val;
 		}
 
 

@@ -165,7 +165,7 @@ namespace Game
                                                                                fillAlpha: 1f / 20f,
                                                                                ragdoll: false,
                                                                                statAlterer: new StatAlterer(CollisionPoint.ZERO,
-                                                                                                            (uint)Team.ALLY.flag_,
+                                                                                                            Team.ALLY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.ATK_SPD, new StatModifier(StatModifier.DEFAULT_MOD, 1.5f))),
                                                                                "Accelerates glitches and tower programs in area"
@@ -190,7 +190,7 @@ namespace Game
                                                                                fillAlpha: 1f / 20f,
                                                                                ragdoll: false,
                                                                                statAlterer: new StatAlterer(CollisionPoint.ZERO,
-                                                                                                            (uint)Team.ALLY.flag_,
+                                                                                                            Team.ALLY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.ATK_SPD, new StatModifier(StatModifier.DEFAULT_MOD, 1f / 1.5f))),
                                                                                "Decelerates glitches and tower programs in area"                                                                                
@@ -214,7 +214,7 @@ namespace Game
                                                                                fillAlpha: 1f / 20f,
                                                                                ragdoll: false,
                                                                                statAlterer: new StatAlterer(CollisionPoint.ZERO,
-                                                                                                            (uint)Team.ENEMY.flag_,
+                                                                                                            Team.ENEMY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.DEF, new StatModifier(1f, StatModifier.DEFAULT_MUL))),
                                                                                "Augments glitches' defenses in area"
@@ -237,7 +237,7 @@ namespace Game
                                                                                fillAlpha: 1f / 20f,
                                                                                ragdoll: false,
                                                                                statAlterer: new StatAlterer(CollisionPoint.ZERO,
-                                                                                                            (uint)Team.ENEMY.flag_,
+                                                                                                            Team.ENEMY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.DEF, new StatModifier(-1f, StatModifier.DEFAULT_MUL))),
                                                                                "Reduces glitches' defenses in area"                                                                                  
@@ -261,7 +261,7 @@ namespace Game
                                                                                fillAlpha: 1f / 20f,
                                                                                ragdoll: false,
                                                                                statAlterer: new StatAlterer(CollisionPoint.ZERO,
-                                                                                                            (uint)Team.ALLY.flag_,
+                                                                                                            Team.ALLY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.DMG, new StatModifier(0f, 1.5f))),
                                                                                "Augments tower programs' damage in area"                                                                                
@@ -285,7 +285,7 @@ namespace Game
                                                                                fillAlpha: 1f / 2f,
                                                                                ragdoll: false,
                                                                                statAlterer: new StatAlterer(CollisionPoint.ZERO,
-                                                                                                            (uint)Team.ENEMY.flag_,
+                                                                                                            Team.ENEMY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.RES, new StatModifier(1f, StatModifier.DEFAULT_MUL)),
                                                                                                             new StatAlteration(StatType.HP_REGEN, new StatModifier(0f, 0f))),
@@ -309,7 +309,7 @@ namespace Game
                                                                                fillAlpha: 1f / 20f,
                                                                                ragdoll: false,
                                                                                statAlterer: new StatAlterer(CollisionPoint.ZERO,
-                                                                                                            (uint)Team.ALLY.flag_,
+                                                                                                            Team.ALLY.flag_,
                                                                                                             false,
                                                                                                             new StatAlteration(StatType.RNG, new StatModifier(0f, 1.67f))),
                                                                                "Increase tower programs' range in area"                                                                                

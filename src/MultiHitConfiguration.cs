@@ -57,7 +57,7 @@ namespace Game
       for (int i = 0; i < shooterCount_; ++i)
       {
         Targeter targeter = targeters[i];
-        TargetShooter shoot = new TargetShooter(targeter, pos, projFactory_, delay_, (Gfx.Graphic)shootGfx, 0, TowerMgr.GetTowerShootSnd());
+        TargetShooter shoot = new TargetShooter(targeter, pos, projFactory_, delay_, shootGfx, 0, TowerMgr.GetTowerShootSnd());
         addTowerShooter(tower, shoot);
         addTowerTargeter(tower, targeter);
       }

@@ -403,10 +403,10 @@ namespace Game
             LOCK_OFFSET = new Vector2(0f, 0f);
             // A diamond whose corners lie on the axes: left, top, right, bottom.
             BUTTON_POINTS = ListUtil.Create(
-                Vector2Util.NEG_UNIT_X * (float)BTN_HALF_WIDTH,
-                Vector2Util.UNIT_Y * (float)BTN_HALF_HEIGHT,
-                Vector2Util.UNIT_X * (float)BTN_HALF_WIDTH,
-                Vector2Util.NEG_UNIT_Y * (float)BTN_HALF_HEIGHT);
+                Vector2Util.NEG_UNIT_X * BTN_HALF_WIDTH,
+                Vector2Util.UNIT_Y * BTN_HALF_HEIGHT,
+                Vector2Util.UNIT_X * BTN_HALF_WIDTH,
+                Vector2Util.NEG_UNIT_Y * BTN_HALF_HEIGHT);
             INNER_POINTS = ListUtil.Create(
                 Vector2Util.NEG_UNIT_X * INNER_SIZE,
                 Vector2Util.UNIT_Y * INNER_SIZE,

@@ -43,7 +43,7 @@ namespace Game
     internal void setMusicId(SoundId musicId)
     {
       // Stores a clone, so later changes to the caller's SoundId do not affect this state.
-      musicId_ = musicId.Clone() as SoundId;
+      musicId_ = musicId.Clone();
     }
 
     internal void setMenuState(EngineState menuState)
@@ -137,7 +137,7 @@ namespace Game
         if (TransitionMgr.Instance.isFadedOut() == true)
         {
           restart_ = false;
-          ((StateMachine)Engine.Instance).popState();
+          Engine.Instance.popState();
         }
         else
         {
@@ -149,7 +149,7 @@ namespace Game
         if (TransitionMgr.Instance.isFadedOut() == true)
         {
           backToMenu_ = false;
-          ((StateMachine)Engine.Instance).setState(menuState_);
+          Engine.Instance.setState(menuState_);
         }
         else
         {
@@ -168,7 +168,7 @@ namespace Game
       {
         // Resume pops the state at once, with no fade.
         resume_ = false;
-        ((StateMachine)Engine.Instance).popState();
+        Engine.Instance.popState();
       }
 
       TransitionMgr.Instance.update(elapsedTime);

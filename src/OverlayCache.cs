@@ -30,7 +30,7 @@ namespace Game
 			}
 			else
 			{
-				VectorArt va = new VectorArt(Vector2Util.ZERO, (float)radius, Constants.TOWER_RIM_COLOR, (float)Constants.RANGE_RIM_WIDTH, Constants.TOWER_INNER_COLOR);
+				VectorArt va = new VectorArt(Vector2Util.ZERO, radius, Constants.TOWER_RIM_COLOR, Constants.RANGE_RIM_WIDTH, Constants.TOWER_INNER_COLOR);
 				result = new GraphicSceneObject(va, SceneType.COMBAT, Vector2Util.ZERO, ZGroup.RANGE_OVERLAYS, 0);
 				CircleOverlays.Add(radius, result);
 				va.free();
@@ -46,7 +46,7 @@ namespace Game
 			if(MapWideOverlay == null)
 			{
 				AABBox dims = ViewportType.COMBAT_AREA.getDims();
-				VectorArt va = new VectorArt(dims, Constants.TOWER_RIM_COLOR, (float)Constants.RANGE_RIM_WIDTH, Constants.TOWER_INNER_COLOR);
+				VectorArt va = new VectorArt(dims, Constants.TOWER_RIM_COLOR, Constants.RANGE_RIM_WIDTH, Constants.TOWER_INNER_COLOR);
 				MapWideOverlay = new GraphicSceneObject(va, SceneType.COMBAT, Vector2Util.ZERO, ZGroup.RANGE_OVERLAYS, 0);
 				va.free();
 			}

@@ -137,7 +137,7 @@ namespace Game
             energyGfx.setScale(1.25f);
             // Converted to float only for the initial text. update replaces it with the uint value
             // each frame.
-            float energy = (float)PlayerStats.Instance.getEnergy();
+            float energy = PlayerStats.Instance.getEnergy();
             pos.x = bounds.r_ - 12f;
             pos.y = (Dims.t_ + WindowUtil.BORDER) + 12f;
             GraphicSceneObject energyIcon = new Gfx.GraphicSceneObject(energyGfx, SceneType.WINDOWS, pos, ZGroup.OVERLAY);
@@ -468,7 +468,7 @@ namespace Game
                 if (currTime_ >= TUTORIAL_SHOW_TIME)
                 {
                     Vector2 msgPos = UiMgr.GetWindowMsgPos();
-                    Gfx.Text msg = new Gfx.Text("USE ENERGY TO UNLOCK DIFFERENT TOWER VARIATIONS!", FontMgr.RECKENER, UiMgr.MSG_FONT_SIZE, UiMgr.MSG_FONT_COLOR, TextAlignment.Center, (float)UiMgr.MSG_MAX_WIDTH);
+                    Gfx.Text msg = new Gfx.Text("USE ENERGY TO UNLOCK DIFFERENT TOWER VARIATIONS!", FontMgr.RECKENER, UiMgr.MSG_FONT_SIZE, UiMgr.MSG_FONT_COLOR, TextAlignment.Center, UiMgr.MSG_MAX_WIDTH);
                     infoWnd_ = new InfoWindow(msgPos, msg, SceneType.WINDOWS);
                     msg.free();
                 }

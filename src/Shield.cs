@@ -324,7 +324,7 @@ namespace Game {
             // sits above any colour. Size must stay below 8096 or it bleeds into the colour term,
             // and large products can lose low bits to double precision, so two distinct shields
             // may share one cached image list.
-            double key = thickness * Shield.SHIELD_THICKNESS_SHIFT + ((double) ColorUtil.ToARGB(color)) * Shield.SHIELD_COLOR_SHIFT + size;
+            double key = thickness * Shield.SHIELD_THICKNESS_SHIFT + ColorUtil.ToARGB(color) * Shield.SHIELD_COLOR_SHIFT + size;
             bool isCached = Shield.SHIELD_IMGS.ContainsKey(key);
 
             if(isCached) {

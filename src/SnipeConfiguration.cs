@@ -57,7 +57,7 @@ namespace Game
       TowerType towerType = tower.getTowerType();
       Color shootColor = towerType.getColor();
       Gfx.VectorArt shootGfx = new Gfx.VectorArt(SHOOTER_DIMS, ColorUtil.CLEAR, 0.0f, shootColor);
-      TargetShooter shoot = new TargetShooter(targeter, spawnpoint, projFactory_, delay_, (Gfx.Graphic)shootGfx, 0, TowerMgr.GetTowerShootSnipeSnd());
+      TargetShooter shoot = new TargetShooter(targeter, spawnpoint, projFactory_, delay_, shootGfx, 0, TowerMgr.GetTowerShootSnipeSnd());
       shootGfx.free();
       addTowerShooter(tower, shoot);
       addTowerTargeter(tower, targeter);

@@ -77,7 +77,7 @@ namespace Game
                 indices_ = new int[TRI_INDEX_COUNT];
                 // go through the vertices and fill in the fixed data
                 // that won't change during update (the same indices and uvs).
-                int numAllocations = (int)(NUMBER_OF_SQUARES + 1);
+                int numAllocations = NUMBER_OF_SQUARES + 1;
                 int k = -1;
                 int index = -1;
                 for (int i = 0; i < numAllocations; ++i)

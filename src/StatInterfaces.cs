@@ -252,7 +252,7 @@ namespace Game {
     public static List<StatType> GetStatTypesFromFlags(int flags) {
       List<StatType> statTypes = new List<StatType>();
       for (int i = 0; i < StatType.SIZE.val_; ++i) {
-        StatType statT = (StatType) CustomEnum<StatType>.Typecast(i);
+        StatType statT = CustomEnum<StatType>.Typecast(i);
         if ((flags & statT.flag_) != 0) {
           statTypes.Add(statT);
         }

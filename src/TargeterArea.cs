@@ -19,7 +19,7 @@ namespace Game
 
 		public TargeterArea(CollisionShape area, uint targetedTeams, bool scale)
 		{
-			area_ = area.Clone() as CollisionShape;
+			area_ = area.Clone();
 			targetedTeams_ = targetedTeams;
 			visibleDims_ = ViewportType.COMBAT_AREA.getDims();
 

@@ -31,7 +31,7 @@ namespace Game
 		public TargeterBasic(CollisionShape area, uint targetedTeams, bool scale)
 		{
 			scale_ = scale;
-			area_ = area.Clone() as CollisionShape;
+			area_ = area.Clone();
 			pos_ = area_.getPosition();
 			targetedTeams_ = targetedTeams;
 			visibleDims_ = ViewportType.COMBAT_AREA.getDims();

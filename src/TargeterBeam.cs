@@ -269,7 +269,7 @@ namespace Game
 
             Gfx.VectorArt vectorArt;
             // With i fixed at 0 the key is the length itself, e.g. a length of 250 gives key 250.
-            double key = ((double)i * TargeterBeam.ANGLE_SHIFT) + len;        // assume max range 3000 units
+            double key = (i * TargeterBeam.ANGLE_SHIFT) + len;        // assume max range 3000 units
             if (ExistingGfx.ContainsKey(key))
             {
                 vectorArt = TargeterBeam.ExistingGfx[key];

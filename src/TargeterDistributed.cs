@@ -75,7 +75,7 @@ namespace Game
         public TargeterDistributed(CollisionShape area, uint targetedTeams, bool scale)
         {
             scale_ = scale;
-            area_ = area.Clone() as CollisionShape;
+            area_ = area.Clone();
             pos_ = area_.getPosition();
             targetedTeams_ = targetedTeams;
             visibleDims_ = ViewportType.COMBAT_AREA.getDims();
@@ -193,7 +193,7 @@ namespace Game
             ITracker tracker;
             if(target_ != null)
             {
-                 tracker = new HittableTarget(target_) as ITracker;
+                 tracker = new HittableTarget(target_);
             }
             else
             {

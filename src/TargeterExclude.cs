@@ -50,7 +50,7 @@ namespace Game
         private TargeterExclude(TargeterExclude o)
         {
             // The area is cloned so a copy can be moved and scaled without changing the source.
-            this.area_ = o.area_.Clone() as Collision.CollisionShape;
+            this.area_ = o.area_.Clone();
             this.target_ = o.target_;
             this.targetedTeams_ = o.targetedTeams_;
             this.pos_ = o.pos_;

@@ -60,8 +60,8 @@ namespace Game
             this.scale_ = scale;
             // The shapes are cloned so the caller's shapes are never moved or scaled by this
             // targeter.
-            this.acquireArea_ = acquireArea.Clone() as Collision.CollisionShape;
-            this.releaseArea_ = releaseArea.Clone() as Collision.CollisionShape; 
+            this.acquireArea_ = acquireArea.Clone();
+            this.releaseArea_ = releaseArea.Clone(); 
             // The position is taken from the acquire area. Later moves put both areas on the same
             // point.
             pos_ = this.acquireArea_.getPosition();
@@ -78,8 +78,8 @@ namespace Game
         {
             // Areas are cloned so a copy moves and scales independently. The copy registers its
             // own death listener below.
-            this.acquireArea_ = o.acquireArea_.Clone() as Collision.CollisionShape;
-            this.releaseArea_ = o.releaseArea_.Clone() as Collision.CollisionShape;
+            this.acquireArea_ = o.acquireArea_.Clone();
+            this.releaseArea_ = o.releaseArea_.Clone();
             this.target_ = o.target_;
             this.targetedTeams_ = o.targetedTeams_;
             this.pos_ = o.pos_;

@@ -72,16 +72,16 @@ namespace Game
         float size;
         if (gridAreaType == NavGridCellObjectAreaType.ONE_BY_ONE)
         {
-          size = (int)Mathf.CeilToInt(Game.GRID_CELL_SIZE * 0.5f);
+          size = Mathf.CeilToInt(Game.GRID_CELL_SIZE * 0.5f);
         }
         else if (gridAreaType == NavGridCellObjectAreaType.TWO_BY_TWO)
         {
-          size = (int)Mathf.CeilToInt(Game.GRID_CELL_SIZE * 0.8f);
+          size = Mathf.CeilToInt(Game.GRID_CELL_SIZE * 0.8f);
         }
         else
         {
           // Any area type other than 1x1 or 2x2 falls into this branch and gets the 3x3 size.
-          size = (int)Mathf.CeilToInt((Game.GRID_CELL_SIZE * 1.5f - 1) * 0.8f);
+          size = Mathf.CeilToInt((Game.GRID_CELL_SIZE * 1.5f - 1) * 0.8f);
         }
         graphic = new VectorArt(-size, size, -size, size, ColorUtil.CreateColor(color, 0.85f), 1.0f);
         SelectGfxs.Add(key, graphic);
@@ -121,15 +121,15 @@ namespace Game
       int size;
       if (gridAreaType == NavGridCellObjectAreaType.ONE_BY_ONE)
       {
-        size = (int)Mathf.CeilToInt(Game.GRID_CELL_SIZE * 0.5f);
+        size = Mathf.CeilToInt(Game.GRID_CELL_SIZE * 0.5f);
       }
       else if (gridAreaType == NavGridCellObjectAreaType.TWO_BY_TWO)
       {
-        size = (int)Mathf.CeilToInt(Game.GRID_CELL_SIZE * 0.8f);
+        size = Mathf.CeilToInt(Game.GRID_CELL_SIZE * 0.8f);
       }
       else
       {
-        size = (int)Mathf.CeilToInt((Game.GRID_CELL_SIZE * 1.5f - 1) * 0.8f);
+        size = Mathf.CeilToInt((Game.GRID_CELL_SIZE * 1.5f - 1) * 0.8f);
       }
       return size;
     }

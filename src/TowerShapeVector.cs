@@ -449,7 +449,7 @@ namespace Game
         /// Kept as double so that type and level multiples of Int32.MaxValue do not overflow an
         /// int.
         /// </summary>
-        private static readonly double TYPE_SHIFT = (double) Int32.MaxValue; 
+        private static readonly double TYPE_SHIFT = Int32.MaxValue; 
         private static readonly double LVL_SHIFT = TYPE_SHIFT * TowerShapeVectorType.SIZE.val_;
         private static readonly float ROTATE_SPD = 0.25f;
     }

@@ -112,7 +112,7 @@ namespace Game
             EventDescriptor show = (showAttribute != null) ? EventDescriptor.Parse(showAttribute.Value) : EventDescriptorNever.DEFAULT;
             EventDescriptor hide = (hideAttribute != null) ? EventDescriptor.Parse(hideAttribute.Value) : EventDescriptorNever.DEFAULT;
             // uint.Parse accepts only whole non-negative seconds and throws on anything else.
-            float duration = (durationAttribute != null) ? uint.Parse(durationAttribute.Value) : (uint)(100000 * 1000);
+            float duration = (durationAttribute != null) ? uint.Parse(durationAttribute.Value) : 100000 * 1000;
             return new TriggerMsg(msg, show, hide, duration);
         }
 

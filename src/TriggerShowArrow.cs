@@ -285,7 +285,7 @@ namespace Game
             EventDescriptor show = (showAttribute != null) ? EventDescriptor.Parse(showAttribute.Value) : EventDescriptorNever.DEFAULT;
             EventDescriptor hide = (hideAttribute != null) ? EventDescriptor.Parse(hideAttribute.Value) : EventDescriptorNever.DEFAULT;
             // The default of 100 * 1000 * 1000 seconds in practice keeps arrows until a hide.
-            float duration = (durationAttribute != null) ? uint.Parse(durationAttribute.Value) : (uint)(100 * 1000 * 1000);
+            float duration = (durationAttribute != null) ? uint.Parse(durationAttribute.Value) : 100 * 1000 * 1000;
 
             return new TriggerShowArrow(target, show, hide, duration);
         }

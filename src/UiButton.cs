@@ -115,7 +115,7 @@ namespace Game
         /// <summary>
         /// With the current sizes this is (-24 + 4, -14 + 5) = (-20, -9), near the top-left corner.
         /// </summary>
-        protected static readonly Vector2 SHORTCUT_OFFSET = new Vector2((int)(-HALF_WIDTH + 4), (int)(-HALF_HEIGHT + 5));
+        protected static readonly Vector2 SHORTCUT_OFFSET = new Vector2(-HALF_WIDTH + 4, -HALF_HEIGHT + 5);
         public static readonly int SHORTCUT_FONT_SIZE = 6;
 
         protected static readonly Color TIMER_BG = ColorUtil.CreateColor(Base.SHIELD_GREEN, 0.5f);
@@ -444,7 +444,7 @@ namespace Game
         {
             Text txt = new Text(START_BTN_TXT, FontMgr.RECKENER, (int)(BTN_FONT_SIZE * 0.6f), Button.DEFAULT_TXT_COLOR, TextAlignment.Center);
             txt.move(Vector2Util.UNIT_Y * 1);
-            return txt as Graphic;
+            return txt;
         }
 
         private static Graphic CreateResumeBtnGfx()

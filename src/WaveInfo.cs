@@ -44,7 +44,7 @@ namespace Game
             // The first spawn is offset by spawnTime/(qty+1), and later spawns are spaced by
             // spawnTime/qty. With qty 10 and spawnTime 7, the first comes at startTime+0.64 and
             // the rest every 0.7.
-            nextSpawnTime_ = startTime + spawnTime / (float)(qty+1);
+            nextSpawnTime_ = startTime + spawnTime / (qty+1);
 
             if(type_.canChange_)
             {
@@ -154,7 +154,7 @@ namespace Game
                 creatures_.Add(creature);
 
                 next_++;
-                nextSpawnTime_ += spawnTime_ / (float)qty_;
+                nextSpawnTime_ += spawnTime_ / qty_;
             }
         }
 
