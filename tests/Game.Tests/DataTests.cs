@@ -121,7 +121,7 @@ namespace Game.Tests {
             // The world map's info bar lays the map's kinds in one row centred on the screen: a minion's
             // button 30 wide, a leader's 44, a boss's 58, each with a gap of 4.
             int row = 34 * map.getMinionTypes().Count + 48 * map.getLeaderTypes().Count + 62 * map.getBossTypes().Count;
-            Assert.True(row <= 480, file + ": its creature row is " + row + " wide");
+            Assert.True(row <= Scene.ViewportType.SCREEN_WIDTH, file + ": its creature row is " + row + " wide");
          }
       }
    }

@@ -13,7 +13,7 @@ namespace Game.Tests {
       private static void frame(float x, float y, bool down) {
          UnityEngine.Input.mousePosition = new Vector3(x, y, 0f);
          UnityEngine.Input.setMouseButton(0, down);
-         InputMgr.Instance.update(1f / 60f);
+         InputMgr.Instance.update(Player.FRAME_TIME);
          UnityEngine.Input.endFrame();
       }
 

@@ -24,7 +24,7 @@ namespace Game.Tests {
          RagdollParticleObject far = burst(new Vector2(200f, 100f), 0f);
          RagdollMgr.Instance.applyForcePush(new Vector2(100f, 100f), 50f, 100f);
          for(int i = 0; i < 30; ++i) {
-            RagdollMgr.Instance.updateGraphics(1f / 60f);
+            RagdollMgr.Instance.updateGraphics(Player.FRAME_TIME);
          }
          Assert.All(near.particles_, p => Assert.True(p.pos_.x > 115f && p.pos_.y == 100f));
          Assert.All(far.particles_, p => Assert.True(p.pos_ == new Vector2(200f, 100f)));
@@ -38,7 +38,7 @@ namespace Game.Tests {
          RagdollParticleObject obj = burst(new Vector2(110f, 100f), 0f);
          RagdollMgr.Instance.applyForcePush(new Vector2(100f, 100f), 50f, 300f);
          for(int i = 0; i < 60; ++i) {
-            RagdollMgr.Instance.updateGraphics(1f / 60f);
+            RagdollMgr.Instance.updateGraphics(Player.FRAME_TIME);
             Assert.All(obj.particles_, p => Assert.False(wall.containsPos(p.pos_)));
          }
          Assert.All(obj.particles_, p => Assert.True(p.pos_.x < 110f));

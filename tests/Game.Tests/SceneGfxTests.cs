@@ -10,8 +10,8 @@ namespace Game.Tests {
    public class SceneGfxTests {
       private static void Frames(int count) {
          for(int i = 0; i < count; ++i) {
-            TransitionMgr.Instance.update(1f / 60f);
-            SceneMgr.Instance.updateGraphics(1f / 60f);
+            TransitionMgr.Instance.update(Player.FRAME_TIME);
+            SceneMgr.Instance.updateGraphics(Player.FRAME_TIME);
          }
       }
 
