@@ -102,8 +102,7 @@ namespace UnityEngine {
             if(c is Transform) {
                continue;
             }
-            Component cc = c.copy();
-            copy.attach(cc);
+            copy.attach(c.copy());
          }
          copy.transform.localPosition = localPos;
          copy.transform.localScale = localScale;
