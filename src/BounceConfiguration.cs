@@ -32,8 +32,6 @@ namespace Game
             bounceMinRange_ = bounceMinRange;
             bounceMaxRange_ = bounceMaxRange;
             initProjectileFactory(projFactory);
-            // Don't save bouncing factory, because it references the statusEffect once for each bounce and this messes with the level copy count.
-            projFactory_ = projFactory.Clone() as CombatProjectileFactory;
         }
 
         /// <summary>

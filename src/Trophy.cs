@@ -47,7 +47,7 @@ namespace Game
 
         /// <summary>
         /// Ten angle and length pairs 36 degrees apart, alternating the long and short radius, so
-        /// the outline is a five-pointed star with its top tip at 90 degrees.
+        /// the outline is a five-pointed star with its top tip at -90 degrees, as y grows downward.
         /// </summary>
         private static readonly List<Vector2> LARGE_STAR_SHAPE = ListUtil.Create<Vector2>(new Vector2[] {
             Vector2Util.Create(126.0f, LARGE_STAR_LONG),

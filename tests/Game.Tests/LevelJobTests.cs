@@ -258,6 +258,11 @@ namespace Game.Tests {
          immune.immune(5f);
          player.run("frames 400");
          Assert.False(immune.isImmune());
+         // A chain tower's configuration made in code bounces as a loaded one does.
+         BounceConfiguration chain = new BounceConfiguration(0.6f, 50f, 0f, 30f, 2,
+            new CombatProjectileFactory(new CollisionCircle(Vector2.zero, 2f), new BehaviorTrack(Gfx.Graphic.DEFAULT_GFX, 200f)));
+         Assert.Contains(chain.getDescriptions(GameMgr.Instance.getStatMgr().getAreaStatSnapshot(new CollisionCircle(Vector2.zero, 1f), Team.ALLY)),
+            d => d.getType() == DescriptionType.BOUNCES);
       }
 
       [Fact]
